@@ -10,6 +10,13 @@ namespace myvehicles
     {
         public static InAppViewModel ViewModel;
         public static Service.ThinItemManager ThinManager { get; private set; }
+        // State of the add-car wizard (ThemOto_ThuCongView.2): its step, the current and default car ids,
+        // the car being added and the stored account setting.
+        public static int dem_ThemOto;
+        public static int iIdOto;
+        public static int iIdDef;
+        public static Models.CapNhatThemOto_ViewModel item_ThemOto = new Models.CapNhatThemOto_ViewModel();
+        public static Models.QuanLyCaiDat SettingM = new Models.QuanLyCaiDat();
         private INotificationManager notificationManager;
         public App()
         {

@@ -274,20 +274,6 @@ namespace myvehicles.CustomViews
             }
         }
 
-        /// <summary>
-        /// When nothing is selected, the first entry, "Tất cả", is preselected before the list
-        /// opens.
-        /// </summary>
-        private async void btnLoaiBaoDuong_Clicked(object sender, EventArgs e)
-        {
-            if (lst_combobox.SelectedItem == null)
-            {
-                lst_combobox.SelectedItem = arrLoaiBaoDuong[0];
-            }
-
-            await DisplayCombobox(true);
-        }
-
         private async Task DisplayCombobox(bool isDisplay)
         {
             // Title Popup data
@@ -311,142 +297,6 @@ namespace myvehicles.CustomViews
 
                 lst_combobox.ItemsSource = arrLoaiBaoDuong.ToList();
             }
-        }
-
-        /// <summary>
-        /// Handled only while the popup shows the maintenance-type title. Entries are matched by
-        /// substring. A null item makes Contains throw. If one entry contained another, the loop
-        /// would run once per match and the last match would win.
-        /// </summary>
-        private void Lst_combobox_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            if (lbTitle_combobox.Text.Contains("bảo dưỡng"))
-            {
-                var arrDataCombobox = arrLoaiBaoDuong.Where(s => s.Contains(e.Item as string));
-
-                if (arrDataCombobox.Any())
-                {
-                    foreach (var item in arrDataCombobox)
-                    {
-                        btnLoaiBaoDuong.Text = item;
-                        lbLoaiTin.Text = item;
-                        tendung = item;
-                        if (!(gridCombobox is null))
-                        {
-                            // BtnBack_combobox_Clicked is async void, so the closing animation
-                            // runs alongside the rest of this loop.
-                            BtnBack_combobox_Clicked(null, EventArgs.Empty);
-                        }
-
-                        // Nếu chọn lửng thì lấy số km bảo dưỡng lần trước lưu vào biến tạm
-                        if (tendung == "Lửng")
-                        {
-                            // Storing "prefix, threshold" in arrTam lets CheckValidateData pass
-                            // for Lửng before any km is saved. Picking "Tất cả" later does not
-                            // clear it.
-                            var tien_to = CrossSettings.Current.GetValueOrDefault(Constant.TienTo, "");
-                            var so_km = threshold;
-                            arrTam = string.Format("{0}, {1}", tien_to, so_km.ToString());
-                        }
-
-                        if (!(lst_combobox is null))
-                        {
-                            lst_combobox.SelectedItem = e.Item as string;
-                        }
-
-                        if (!(row_trencung is null))
-                        {
-                            // Same top-row height that CheckLoading(false) sets; the double
-                            // converts to an absolute GridLength.
-                            row_trencung.Height = Device.RuntimePlatform == Device.Android ? 70 : 90;
-                        }
-
-                       
-                    }
-                }
-                else
-                {
-                    return;
-                }
-            }
-
-        }
-
-        private async void BtnBack_combobox_Clicked(object sender, EventArgs e)
-        {
-            await DisplayCombobox(false);
-            await Task.Delay(100);
-            gridCombobox.IsVisible = false;
-        }
-
-        /// <summary>
-        /// A failed pop is ignored and the view stays.
-        /// </summary>
-        private async void btnBack_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                await Navigation.PopAsync(false);
-            }
-            catch
-            {
-                return;
-            }
-        }
-
-        /// <summary>
-        /// Rejects '-' and any text of 10 or more characters by putting the old text back. That
-        /// restore raises this handler again with the old text, which passes. MaxLength 9 already
-        /// stops typing past nine characters. Events with a null old or new text skip the checks.
-        /// </summary>
-        private void txtSoKmTruoc_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            if (e.OldTextValue != null && e.NewTextValue != null)
-            {
-                if (e.NewTextValue.Contains("-"))
-                {
-                    txtSoKmTruoc.Text = e.OldTextValue;
-                    return;
-                }
-
-                if (e.NewTextValue.Length >= 10)
-                {
-                    txtSoKmTruoc.Text = e.OldTextValue;
-                    return;
-                }
-            }
-        }
-
-        private async void btnTaoMoi_Clicked(object sender, EventArgs e)
-        {
-            if (!CheckValidateData())
-            {
-                return;
-            }
-
-            await DangKyBaoDuong(1);
-        }
-
-        private async void btnHoanThanh_Clicked(object sender, EventArgs e)
-        {
-            if (!CheckValidateData())
-            {
-                return;
-            }
-
-            await DangKyBaoDuong(2);
-        }
-
-        private async void btnSuaDoi_Clicked(object sender, EventArgs e)
-        {
-            if (!CheckValidateData())
-            {
-                return;
-            }
-
-
-
-            await DangKyBaoDuong(3);
         }
 
         /// <summary>
@@ -900,98 +750,9 @@ namespace myvehicles.CustomViews
         }
 
         /// <summary>
-        /// A previous date up to one month ahead, past dates included, sets the next date to now
-        /// plus the day count from info_packet, or today when there is none. A later previous date
-        /// resets the next block instead: title hidden, date today, km "0", hand icon hidden.
-        /// Example: a count of "180" puts the next date 180 days from now.
-        /// </summary>
-        public async void dteThoiGianTruoc_Unfocused(object sender, FocusEventArgs e)
-        {
-            await VellaLio._Async.Task();
-            var soNgay = await GetDataDefautDate(_registerDataModel.info_packet);
-            if (dteThoiGianTruoc.Date <= DateTime.Now.AddMonths(1).Date)
-            {
-                if (lbTieuDeLanSau is null || dteThoiGianSau is null)
-                {
-                    return;
-                }
-
-                lbTieuDeLanSau.IsVisible = true;
-                // double.Parse gets either "" (handled by the check) or a number GetDataDefautDate
-                // wrote with ToString.
-                dteThoiGianSau.Date = DateTime.Now.AddDays(string.IsNullOrEmpty(soNgay) ? 0 : double.Parse(soNgay));
-            }
-            else
-            {
-                if (lbTieuDeLanSau is null || dteThoiGianSau is null || txtSoKmSau is null || imgBanTay2 is null)
-                {
-                    return;
-                }
-
-                lbTieuDeLanSau.IsVisible = false;
-                dteThoiGianSau.Date = DateTime.Now.Date;
-                txtSoKmSau.Text = "0";
-                imgBanTay2.IsVisible = false;
-            }
-        }
-
-        /// <summary>
-        /// On focus, the border and the picker go to full opacity. On unfocus, the border goes to 0
-        /// and the picker to 0.5.
-        /// </summary>
-        public async void dteThoiGianSau_Focused(object sender, FocusEventArgs e)
-        {
-            await VellaLio._Async.Task();
-            if (dteThoiGianSau is null || vienThoiGianSau is null)
-            {
-                return;
-            }
-            else
-            {
-                vienThoiGianSau.Opacity = 1;
-                dteThoiGianSau.Opacity = 1;
-            }
-        }
-
-        public async void dteThoiGianTruoc_Focused(object sender, FocusEventArgs e)
-        {
-            await VellaLio._Async.Task();
-            if (dteThoiGianTruoc is null || vienThoiGianTruoc is null)
-            {
-                return;
-            }
-            else
-            {
-                vienThoiGianTruoc.Opacity = 1;
-                dteThoiGianTruoc.Opacity = 1;
-            }
-        }
-
-        public async void dteThoiGianSau_Unfocused(object sender, FocusEventArgs e)
-        {
-            await VellaLio._Async.Task();
-            if (dteThoiGianSau is null || vienThoiGianSau is null)
-            {
-                return;
-            }
-            else
-            {
-                vienThoiGianSau.Opacity = 0;
-                dteThoiGianSau.Opacity = 0.5;
-            }
-        }
-        /// <summary>
         /// The second call runs 100 ms after the first, and only when the first returns true.
         /// </summary>
         private async void btnBack_popup_Clicked(object sender, EventArgs e)
-        {
-            if (popUponOff_opacity(absPopup_thongbao, false))
-            {
-                await Task.Delay(100);
-                popUponOff_object(absPopup_thongbao, false);
-            }
-        }
-        private async void btnDongY_popup_thongbao_Clicked(object sender, EventArgs e)
         {
             if (popUponOff_opacity(absPopup_thongbao, false))
             {
@@ -1005,90 +766,6 @@ namespace myvehicles.CustomViews
         #region Tính toán số km bảo dưỡng lần trước sau
 
         /// <summary>
-        /// In Lửng mode the typed text is rewritten. String.Compare picks the path, and b is the
-        /// new text with the old text removed. Worked numbers: old 500 and new 5001 compare
-        /// negative and give b = 1, so the box becomes 499. Old 5001 and new 500 compare positive,
-        /// so the box keeps 500. Each rewrite raises this handler again with the rewritten text as
-        /// NewTextValue.
-        /// </summary>
-        private void txtSoKmSau_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            if (e.OldTextValue != null && e.NewTextValue != null)
-            {
-                if (e.NewTextValue.Contains("-"))
-                {
-                    txtSoKmSau.Text = e.OldTextValue;
-                    return;
-                }
-
-                if (e.NewTextValue.Length >= 10)
-                {
-                    txtSoKmSau.Text = e.OldTextValue;
-                    return;
-                }
-
-                if (tendung == "Lửng")
-                {
-
-                    var a = (int)String.Compare(e.OldTextValue, e.NewTextValue);
-                    var b = e.NewTextValue.Replace(e.OldTextValue, string.Empty);
-
-                    if (decimal.TryParse(e.OldTextValue, out var oldValue))
-                    {
-                        if (a == 1)
-                        {
-                            txtSoKmSau.Text = string.Format("{0}", Convert.ToDecimal(e.NewTextValue));
-                        }
-                        else
-                        {
-                            txtSoKmSau.Text = string.Format("{0}", Convert.ToDecimal(e.OldTextValue) - Convert.ToDecimal(b));
-                        }
-
-                        // khoang_cach follows the box only when the old text parses as a number;
-                        // otherwise it keeps its previous value.
-                        khoang_cach = e.NewTextValue.Length == 0 ? 0 : Convert.ToDecimal(txtSoKmSau.Text);
-                    }
-                }
-                else
-                {
-                    khoang_cach = e.NewTextValue.Length == 0 ? 0 : Convert.ToDecimal(txtSoKmSau.Text);
-                }
-
-
-                // The hand icon shows only while the next km is above zero.
-                if (imgBanTay2 != null)
-                {
-                    if (Convert.ToDecimal(txtSoKmSau.Text) <= 0)
-                    {
-                        imgBanTay2.IsVisible = false;
-                    }
-                    else
-                    {
-                        imgBanTay2.IsVisible = true;
-                    }
-                }
-            }
-        }
-
-        private void txtSoODODuKien_popup_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            if (e.OldTextValue != null && e.NewTextValue != null)
-            {
-                if (e.NewTextValue.Contains("-"))
-                {
-                    txtSoODODuKien_popup.Text = e.OldTextValue;
-                    return;
-                }
-
-                if (e.NewTextValue.Length >= 10)
-                {
-                    txtSoODODuKien_popup.Text = e.OldTextValue;
-                    return;
-                }
-            }
-        }
-
-        /// <summary>
         /// The result is not used; the check only shows its alert.
         /// </summary>
         private void TxtSoKmTB_Completed(object sender, EventArgs e)
@@ -1096,28 +773,6 @@ namespace myvehicles.CustomViews
             if (!CheckGiaTriSoKmBaoDuong())
             {
                 return;
-            }
-        }
-
-        private async void txtSoKmTruoc_Unfocused(object sender, FocusEventArgs e)
-        {
-            await VellaLio._Async.Task();
-            if (tendung == "Lửng")
-            {
-                LoadBaoDuongLungTruoc();
-            }
-        }
-
-        private async void txtSoKmSau_Unfocused(object sender, FocusEventArgs e)
-        {
-            await VellaLio._Async.Task();
-            if (tendung == "Lửng")
-            {
-                LoadBaoDuongLungSau();
-            }
-            else
-            {
-                LoadBaoDuongThuongSau();
             }
         }
 
@@ -1191,21 +846,6 @@ namespace myvehicles.CustomViews
                         , tendung
                         , dteThoiGianSau.Date.ToString("dd/MM/yyyy")
                         , Convert.ToString(_kmSau));
-                }
-            }
-        }
-
-        /// <summary>
-        /// The detailed check runs only when all three boxes have text.
-        /// </summary>
-        private async void txtSoODODuKien_popup_Unfocused(object sender, FocusEventArgs e)
-        {
-            await VellaLio._Async.Task();
-            if (!string.IsNullOrEmpty(txtSoODODuKien_popup.Text) && !string.IsNullOrEmpty(txtSoKmSau.Text) && !string.IsNullOrEmpty(txtSoKmTruoc.Text))
-            {
-                if (!CheckGiaTriSoKmBaoDuongChiTiet())
-                {
-                    return;
                 }
             }
         }
@@ -1296,7 +936,125 @@ namespace myvehicles.CustomViews
 
         #endregion
 
+        /// <summary>
+        /// A ContentView has no DisplayAlert; these show the alert on the app's main page.
+        /// </summary>
+        Task DisplayAlert(string title, string message, string cancel)
+        {
+            return Application.Current.MainPage.DisplayAlert(title, message, cancel);
+        }
+
+        Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
+        {
+            return Application.Current.MainPage.DisplayAlert(title, message, accept, cancel);
+        }
+
+        /// <summary>
+        /// Shows (true) or hides (false) a popup element; a popup detached from abs is added back
+        /// first. Returns true once done.
+        /// </summary>
+        bool popUponOff_object(View view, bool hienThi)
+        {
+            if (view is null)
+            {
+                return false;
+            }
+
+            if (hienThi && view.Parent is null)
+            {
+                abs.Children.Add(view);
+            }
+
+            view.IsVisible = hienThi;
+            return true;
+        }
+
+        /// <summary>
+        /// Makes a popup element opaque (true) or transparent (false). Returns true once done.
+        /// </summary>
+        bool popUponOff_opacity(View view, bool hienThi)
+        {
+            if (view is null)
+            {
+                return false;
+            }
+
+            view.Opacity = hienThi ? 1 : 0;
+            return true;
+        }
+
+        /// <summary>
+        /// While a number is typed, anything but digits is refused by putting the old text back.
+        /// </summary>
+        void PriceEntry_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (sender is Entry entry && !string.IsNullOrEmpty(e.NewTextValue) && !e.NewTextValue.All(char.IsDigit))
+            {
+                entry.Text = e.OldTextValue;
+            }
+        }
+
         #region Giao diện
+
+        DatabaseService dbService = new DatabaseService();
+        View data_myvehicle;
+        ScrollView scrollview_id;
+
+        private AbsoluteLayout abs;
+        private RowDefinition row_trencung;
+        private RowDefinition row_duoicung;
+        private RowDefinition row_gridCombobox;
+        private ColumnDefinition col_suadoi;
+        private ColumnDefinition col_hoanthanh;
+        private Label lbTitle;
+        private Image btnBack;
+        private Label lbThongTinXe;
+        private Span lbLoaiXe;
+        private Span lbTenXe;
+        private Span lbBienSo;
+        private Span lbSokm;
+        private Button btnLoaiBaoDuong;
+        private Label lbLoaiTin;
+        private Label lbSoKmTB;
+        private CustomEntry txtSoKmTB;
+        private Label lbTieuDeLanTruoc;
+        private Label lbThoiGianTruoc;
+        private Button vienThoiGianTruoc;
+        private DatePicker dteThoiGianTruoc;
+        private Label lbSoKmTruoc;
+        private Button vienSoKmTruoc;
+        private CustomEntry txtSoKmTruoc;
+        private Image imgBanTay;
+        private Label lbTieuDeLanSau;
+        private Label lbThoiGianSau;
+        private Button vienThoiGianSau;
+        private DatePicker dteThoiGianSau;
+        private Label lbSoKmSau;
+        private Button vienSoKmSau;
+        private CustomEntry txtSoKmSau;
+        private Image imgBanTay2;
+        private Label lbGhiChu;
+        private Button btnTaoMoi;
+        private Button btnHoanThanh;
+        private Button btnSuaDoi;
+        private Grid gridCombobox;
+        private Label lbTitle_combobox;
+        private CachedImage btnBack_combobox;
+        private ListView lst_combobox;
+        private Grid absPopup;
+        private Span lbPopup1;
+        private Span lbtenbaoduong_popup;
+        private Span lbPopup2;
+        private DatePicker dteThoiGianDuKien_popup;
+        private CustomEntry txtSoODODuKien_popup;
+        private Button btnHuy_popup;
+        private Button btnDongY_popup;
+        private Grid absPopup_thongbao;
+        private Label lbPopup_thongbao;
+        private Button btnDongY_popup_thongbao;
+        private Grid grid_loading;
+        private ActivityIndicator imgLoading;
+        private Grid grid_matketnoi;
 
         /// <summary>
         /// Builds the layout in code. Children go into abs in stacking order, so later ones draw on

@@ -15,6 +15,8 @@ namespace myvehicles.CustomViews
 {
     public partial class BaoDuongView : ContentView
     {
+        public Task LoadAsync(string str, SqlInt32 id_user) => ViewLoad(id_user, str);
+
 		/// <summary>
 		/// Loads the screen for one maintenance record: str is "maintenance id;vehicle id", where a
 		/// maintenance id of 0 means a new record. Each data request is tried twice, and if the

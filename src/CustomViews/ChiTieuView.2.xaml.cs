@@ -6,6 +6,44 @@ namespace myvehicles.CustomViews
 {
     public partial class ChiTieuView : ContentView
     {
+        // Mẫu dòng của danh sách chọn xe (lst_combobox): chính là bz.
+        private sealed class ComboboxTemplateLoader
+        {
+            internal ChiTieuView root;
+            internal object[] parentValues;
+            internal object LoadDataTemplate() => new bz().LoadDataTemplate();
+        }
+
+        // Mẫu dòng của danh sách chi tiêu (lst): loại chi tiêu, thời gian, số tiền.
+        private sealed class ListTemplateLoader
+        {
+            internal ChiTieuView root;
+            internal object[] parentValues;
+            internal object LoadDataTemplate()
+            {
+                Grid grid = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.8, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1.1, GridUnitType.Star) });
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+                grid.RowDefinitions.Add(new RowDefinition { Height = 1 });
+
+                Label noidung = new Label { VerticalTextAlignment = TextAlignment.Center, TextColor = Color.Black, Margin = new Thickness(5, 0, 0, 0) };
+                noidung.SetBinding(Label.TextProperty, "noidung");
+                grid.Children.Add(noidung, 0, 0);
+                Label thoigian = new Label { VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center, TextColor = Color.Black };
+                thoigian.SetBinding(Label.TextProperty, "thoigian");
+                grid.Children.Add(thoigian, 1, 0);
+                Label sotien = new Label { VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.End, TextColor = Color.Black, Margin = new Thickness(0, 0, 5, 0) };
+                sotien.SetBinding(Label.TextProperty, "sotien");
+                grid.Children.Add(sotien, 2, 0);
+
+                Label duongke = new Label { BackgroundColor = Color.FromRgb(237, 237, 237) };
+                grid.Children.Add(duongke, 0, 3, 1, 2);
+                return new ViewCell { View = grid };
+            }
+        }
+
         private sealed partial class bz
         {
             internal object LoadDataTemplate()

@@ -13,6 +13,21 @@ namespace myvehicles.CustomViews
 {
     public partial class MyMapView : ContentView
     {
+        AbsoluteLayout abs, absDanhSachTin;
+        ScrollView absMenu;
+        Grid absPopup, gridCombobox, grid_muahang, grid_matketnoi, grid_loading;
+        RowDefinition row_trencung, row_admob_banner, row_gridCombobox, row_tren_menu;
+        ImageButton btn1, btn2, btn3, btn4, btnAmThanh, btnAnHienDanhSachTin;
+        CustomMap map;
+        AdMobView admob_banner;
+        CachedImage btnBack_combobox;
+        Button btnDongY, btnDongY_MuaHang, btnNen;
+        Label lbNenDanhSachTin, lbPopup, lbTitle_combobox, lbTieuDe_MuaHang, lbNoidung_muahang, lb_btnTren, lb_btnDuoi;
+        Label lbTraCuu_menu, lbPhuongTien_menu, lbLanBanh_menu, lbKinhDoanh_menu, lbDanhSachGara_menu, lbTintuc_menu, lbSettings_menu;
+        ListView lstDanhSachTin, lst_combobox;
+        ActivityIndicator imgLoading;
+        double NoidungVetTrai;
+
         /// <summary>
         /// Overlays are added in draw order, so the loading grid covers everything; list templates
         /// need this view attached three parents deep.

@@ -16,7 +16,7 @@ namespace myvehicles.CustomViews
         /// Handles the report button: needs a picked category, then sends one report for the last
         /// known location, trying the send at most twice before showing the lost-connection screen.
         /// </summary>
-        private async void btnNen_Click(object sender, EventArgs e)
+        private async void ThemTinTuc()
         {
             Loading(true);    
             // A category id of 0 means none was picked; nothing is sent. When the language setting

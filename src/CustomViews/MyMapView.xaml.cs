@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using myvehicles.Extensions;
 using myvehicles.Interface;
 using myvehicles.Models;
 using myvehicles.Services;

@@ -8,9 +8,31 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace myvehicles.CustomViews
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NhapSoKmView : ContentView
     {
+        AbsoluteLayout abs;
+        RowDefinition row_trencung, row_admob_banner, row_gridCombobox;
+        Label lbTitle, lbThongTinChung, lbThongTinChung_2, lbThoiGian, lbSoKmNhapMoi, lbTitle_combobox, lbPopup, lbPopup_thongbao;
+        Image btnBack;
+        AdMobView admob_banner;
+        Frame btnChonXe, btnSoKmNhapMoi;
+        Span lbLoaiXe, lbGach1, lbTenXe, lbGach2, lbBienSo, lbGach3, lbSokm;
+        DatePicker dteThoiGian;
+        CustomEntry txtSoKmNhapMoi, txtSokmTB_popup;
+        Button btnHuy, btnTraCuu, btnHuy_popup, btnDongY_popup, btnDongY_popup_thongbao;
+        Grid gridCombobox, absPopup, absPopup_thongbao, grid_matketnoi, grid_loading;
+        CachedImage btnBack_combobox;
+        ListView lst_combobox;
+        ActivityIndicator imgLoading;
+
+        // Dòng của danh sách chọn xe: dùng mẫu LoadDataTemplate() của NhapSoKmView.5
+        private sealed class dw
+        {
+            internal NhapSoKmView root;
+            internal object[] parentValues;
+            internal object LoadDataTemplate() => root.LoadDataTemplate().CreateContent();
+        }
+
         /// <summary>
         /// Builds the whole screen in code; the overlays are stacked in the AbsoluteLayout with the
         /// loading overlay added last so it covers the rest.

@@ -151,6 +151,7 @@ namespace myvehicles.CustomViews
             this.id_user = id_user;
             this.trangthai = tt;
             this.id_baoduong = id_baoduong;
+            await LoadData(id_baoduong, tt, id, id_user);
         }
         public void Loading(bool _tt)
         {

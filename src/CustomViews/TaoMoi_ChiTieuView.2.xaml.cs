@@ -248,16 +248,6 @@ namespace myvehicles.CustomViews
             LoadData_CarFromSqlite();
 
         }
-        private void btnChi_Clicked(object sender, EventArgs e)
-        {
-            CrossSettings.Current.AddOrUpdateValue(SettingKey.key_Chi, 1);
-            load_ChiTieu();
-        }
-        private void btnThu_Clicked(object sender, EventArgs e)
-        {
-            CrossSettings.Current.AddOrUpdateValue(SettingKey.key_Chi, 0);
-            load_ChiTieu();
-        }
         /// <summary>
         /// Applies the expense/income mode saved under key_Chi. Only 0 means income; 1 and the
         /// default -1 both give the expense look. The parent is told the category is reset with id
@@ -299,10 +289,6 @@ namespace myvehicles.CustomViews
         private async void btnDongY_Clicked(object sender, EventArgs e)
         {
             await ((TaoMoi_ChiTieu)this.Parent).CheckAndShow();
-        }
-        private void btnHuy_Clicked(object sender, EventArgs e)
-        {
-            ((TaoMoi_ChiTieu)this.Parent).UpdateChiTieu("SoTien", txtSoTien.Text.Trim());
         }
         /// <summary>
         /// Picks the car to show. When neither the "xedayu" key nor a saved car id exists, all cars
@@ -444,85 +430,6 @@ namespace myvehicles.CustomViews
         }
 
 
-        private async void btnChonXe_Clicked(object sender, EventArgs e)
-        {
-            // The current amount is handed to the parent before the car list page is pushed.
-            load_ImageBackDefault();
-
-            ((TaoMoi_ChiTieu)this.Parent).UpdateChiTieu("SoTien", txtSoTien.Text.Trim());
-            ((TaoMoi_ChiTieu)this.Parent).PushAsync(page: new TaoMoi_ChiTieu_ListCar());
-        }
-
-        /// <summary>
-        /// Hides the error screen and shows loading at once, then reloads after one second through
-        /// a timer that runs only once.
-        /// </summary>
-        private void BtnThuLaiKetNoi_Clicked(object sender, EventArgs e)
-        {
-            grid_matketnoi.IsVisible = false;
-            ShowLoading(true);
-
-            Device.StartTimer(TimeSpan.FromSeconds(1f), () =>
-            {
-                checkSourceFirst = false;
-
-                GetData_LoaiLaiXe(false);
-
-                return false;
-            });
-        }
-
-        /// <summary>
-        /// Keeps the amount within b1..b2 by rewriting the entry text, which fires this handler
-        /// again with the corrected value.
-        /// </summary>
-        private void txtSoTien_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            if (e.NewTextValue == string.Empty)
-            {
-                // Clearing the field resets it to b1 only when the previous text was as long as
-                // b2's digit count (8 characters for the 10000000 limit). Clearing a shorter value
-                // leaves the field empty.
-                if (!string.IsNullOrEmpty(e.OldTextValue) && e.OldTextValue.Length == b2.ToString().Length)
-                {
-                    var i = (CustomEntry)sender;
-                    i.Text = b1.ToString();
-                }
-            }
-            else
-            {
-                try
-                {
-                    // int.Parse throws on non-digits and on values beyond Int32, such as "12a" or
-                    // "99999999999". The catch below turns those into b1.
-                    if (int.Parse(e.NewTextValue) < b1)
-                    {
-                        var i = (CustomEntry)sender;
-                        i.Text = b1.ToString();
-                    }
-                    else if (int.Parse(e.NewTextValue) > b2)
-                    {
-                        var i = (CustomEntry)sender;
-                        i.Text = b2.ToString();
-                    }
-                }
-                catch (Exception ex)
-                {
-                    var i = (CustomEntry)sender;
-                    i.Text = b1.ToString();
-                }
-            }
-        }
-
-        private void Lst_combobox1_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            IsVisible_gridCombobox1(false);
-        }
-        private void BtnBack_combobox1_Clicked(object sender, EventArgs e)
-        {
-            IsVisible_gridCombobox1(false);
-
-        }
         /// <summary>
         /// Opens the first list and sets its title from index 0 or 1. Any other index keeps the
         /// previous title. The fixed items are built only on the first call.
@@ -755,11 +662,6 @@ namespace myvehicles.CustomViews
 
         }
 
-        private void btnBack_Clicked(object sender, EventArgs e)
-        {
-            ((TaoMoi_ChiTieu)this.Parent).OnBack();
-        }
-
         #region Combobox 2
 
         public bool NotchisExist { get; set; }
@@ -831,29 +733,7 @@ namespace myvehicles.CustomViews
 
             listView.ItemsSource = source2;
         }
-        /// <summary>
-        /// Tapping an item always closes the list, but only index 0 copies the chosen name into the
-        /// category label. A tap whose item is not GetData_PhanThuHoiDict changes nothing.
-        /// </summary>
-        private void Lst_combobox2_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            IsVisible_gridCombobox2(false);
 
-            var j = e.Item as Model.GetData_PhanThuHoiDict;
-
-            if (index_combobox2 == 0 && j != null)
-            {
-                lbLoaiChiTieu.Text = j.DisplayName;
-            }
-
-        }
-
-        private void BtnBack_combobox2_Clicked(object sender, EventArgs e)
-        {
-            ((TaoMoi_ChiTieu)this.Parent).txtSoTien_Focus();
-
-            IsVisible_gridCombobox2(false);
-        }
         #endregion
 
         #region Layout

@@ -1,6 +1,5 @@
 using FFImageLoading.Forms;
 using myvehicles.Classes;
-using myvehicles.Controllers;
 using myvehicles.Models;
 using myvehicles.Service;
 using myvehicles.StaticClasses;
@@ -19,6 +18,8 @@ namespace myvehicles.CustomViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TaoMoi_ChiTieuView : ContentView
     {
+        public Task LoadAsync(SqlInt32 id, SqlInt32 id_user) => Load(id, id_user);
+
         /// <summary>
         /// Resets the form to its default state for vehicle id; a zero id means no vehicle is
         /// preselected and the header asks the user to choose one. Any missing server response

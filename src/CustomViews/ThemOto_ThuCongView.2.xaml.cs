@@ -17,6 +17,23 @@ namespace myvehicles.CustomViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ThemOto_ThuCongView : ContentView
     {
+        // Car being switched to (0 = none), and the fuel estimate's working values.
+        int iIdCurrent;
+        int iSoKm;
+        string iSoThangDiDuoc;
+        double iNhienLieuTieuThu;
+
+        // Values read by the auto (OBD) mode, kept aside until bindingData copies them into the
+        // form; txtNhieuLieuTieuThu holds the fuel estimate; txt_ContaninerView shows the spinner.
+        Entry txtTen_themtudong = new Entry();
+        Entry txtBienSo_themtudong = new Entry();
+        Entry txtSoTem_themtudong = new Entry();
+        Entry txtSoKmDaDi_themtudong = new Entry();
+        Entry txtNhieuLieuTieuThu_themtudong = new Entry();
+        Entry txtSoKmTrungBinhDi1Thang_themtudong = new Entry();
+        Entry txtNhieuLieuTieuThu = new Entry();
+        LoadingContainerView txt_ContaninerView = new LoadingContainerView();
+
         /// <summary>
         /// Sets up the first of three steps. The fuel list is fetched without waiting, so the
         /// constructor returns before it finishes.
@@ -94,31 +111,6 @@ namespace myvehicles.CustomViews
             }
         }
 
-        /// <summary>
-        /// The button is disabled while the pop runs, so a second tap can't start another
-        /// navigation. App.dem_ThemOto decides how far back to go: step 1 returns to the root page,
-        /// steps 2 and 3 pop one page. Any other value pops nothing.
-        /// </summary>
-        private async void btnBack_Clicked(object sender, EventArgs e)
-        {
-            btnBack.IsEnabled = false;
-            AdManager.CropAdCount = AdManager.CropAdInterval();
-            switch (App.dem_ThemOto)
-            {
-                case 1:
-                    await Navigation.PopToRootAsync(true);
-                    break;
-                case 2:
-                    await Navigation.PopAsync(true);
-                    break;
-                case 3:
-                    await Navigation.PopAsync(true);
-                    break;
-
-            }
-            btnBack.IsEnabled = true;
-        }
-
         
         #region đóng
         async void layId_DoiXe()
@@ -164,72 +156,6 @@ namespace myvehicles.CustomViews
         async Task<Otos> bindingData_OnAppearing_Them()
         {
             return App.item_ThemOto.Oto;
-        }
-        private async void btnTraCuu_Clicked(object sender, EventArgs e)
-        {
-            // The button stays disabled for the whole handler. It is enabled again at the end on
-            // every path, including when there is no network.
-            btnTraCuu.IsEnabled = false;
-
-            bool check = CrossConnectivity.Current.IsConnected;//kiểm tra có mạng hay không
-            if (check)
-            {
-                // The button text sets the mode. "LƯU" saves the entered data and moves to step 2.
-                // Any other text starts an automatic read from the adapter.
-                if (btnTraCuu.Text == "LƯU")
-                {//LƯU
-                    // A save is refused while a load is running, so two saves can't overlap.
-                    if (txt_ContaninerView.IsLoading)
-                    {
-                        DependencyService.Get<IMessage>().ShortAlert("Đang load Dữ liệu, Hãy thử lại sau 10s");
-                    }
-                    else
-                    {
-                        txt_ContaninerView.ShowLoading(1);
-
-                        AppSettings.CAPNHAT_NHIENLIEU = 1;
-                        // Copies the form into the mirror fields before App.item_ThemOto is built,
-                        // so bindingData can restore them if the user comes back to step 1.
-                        await giaTriCamBien();
-
-                        AppSettings.CAPNHAT_CAMBIEN_OTO = 1;
-                        
-                        App.item_ThemOto = new CapNhatThemOto_ViewModel("themOto_thuCong");
-                        App.item_ThemOto.TenOTo = txtTen.Text;
-                        App.item_ThemOto.BienSo = txtBienSo.Text;
-                        App.item_ThemOto.SoDienThoai = txtSoTem.Text;
-                        DateTime d = dpNgayThayDau.Date;
-                        App.item_ThemOto.NgayThayNhot = d;
-                        App.item_ThemOto.SoKmDaDi = txtSoKmDaDi.Text;
-                        App.item_ThemOto.NhienLieuTieuThu = txtNhieuLieuTieuThu_oto.Text;
-                        // Set to 2 before the push, so the back button on the next page pops only
-                        // one level.
-                        App.dem_ThemOto = 2;
-
-                        await Navigation.PushAsync(new ThemOto_Auto_Hoac_HangXe());
-                        txt_ContaninerView.HideLoading();
-
-                    }
-                }
-                else
-                {
-                    // The manual values are copied into the mirror fields first. This keeps them
-                    // if the adapter read later overwrites the mirrors.
-                    txt_ContaninerView.ShowLoading(1);
-
-                    AppSettings.CAPNHAT_CAMBIEN_OTO = 1;
-
-                    await giaTriCamBien();
-                    layData_OBDII();
-
-                }
-            }
-            else
-            {
-                DependencyService.Get<IMessage>().ShortAlert("Bạn chưa kết nối mạng - Vui lòng kiểm tra lại");
-            }
-            btnTraCuu.IsEnabled = true;
-
         }
         
         /// <summary>
@@ -534,41 +460,6 @@ namespace myvehicles.CustomViews
         
         #endregion
 
-        private async void btnHuy_Clicked(object sender, EventArgs e)
-        {
-            btnBack.IsEnabled = false;
-            // BienSoXe_VIN is converted to an int and used as the id of the car to switch to.
-            bindingData_DoiXe(Convert.ToInt32(AppSettings.BienSoXe_VIN));
-
-            btnBack.IsEnabled = true;
-        }
-
-        /// <summary>
-        /// Parse errors are caught here, so a partly typed or non-numeric value leaves the last
-        /// estimate on screen.
-        /// </summary>
-        private void txtSoKmDaDi_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            try
-            {
-                TinhNhienLieuTrungBinh();
-            }
-            catch (Exception ex)
-            {
-
-            }
-        }
-        private void txtSoKmTrungBinhDi1Thang_oto_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            try
-            {
-                TinhNhienLieuTrungBinh();
-            }
-            catch (Exception ex)
-            {
-
-            }
-        }
         /// <summary>
         /// Estimates fuel from odometer km and km per month. The " km" suffix is removed before
         /// parsing. The month count is rounded to a whole number before use.

@@ -1,0 +1,10 @@
+namespace myvehicles
+{
+    /// <summary>
+    /// The device's full-screen ad.
+    /// </summary>
+    public interface IAdInterstitial
+    {
+        void ShowAd();
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for Xamarin.Essentials' FeatureNotSupportedException and PermissionException (the served
+// package has no plain-.NET implementation); the app only catches them.
+using System;
+
+namespace Xamarin.Essentials
+{
+    public class FeatureNotSupportedException : NotSupportedException
+    {
+        public FeatureNotSupportedException(string message) : base(message)
+        {
+        }
+    }
+
+    public class PermissionException : UnauthorizedAccessException
+    {
+        public PermissionException(string message) : base(message)
+        {
+        }
+    }
+}

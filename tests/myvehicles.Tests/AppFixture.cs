@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using Phone;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace myvehicles.Tests
+{
+    /// <summary>The backend replacement, started on a free loopback port with its own database file.</summary>
+    public sealed class ServerFixture : IDisposable
+    {
+        static readonly string Folder = Path.Combine(Path.GetTempPath(), "myvehicles-tests-" + Guid.NewGuid().ToString("N"));
+        public readonly string Api;
+        Process server;
+
+        public ServerFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            Environment.SetEnvironmentVariable("MYVEHICLES_SETTINGS", Path.Combine(Folder, "settings.json"));
+            Environment.SetEnvironmentVariable("MYVEHICLES_PROPERTIES", Path.Combine(Folder, "properties.json"));
+            Environment.SetEnvironmentVariable("MYVEHICLES_GPS", "21.0285,105.8542");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Api = "http://127.0.0.1:" + port;
+            StartServer();
+        }
+
+        public void StartServer()
+        {
+            var dll = Path.Combine(AppContext.BaseDirectory.Replace("tests/myvehicles.Tests", "stubs/Server").Replace("tests\\myvehicles.Tests", "stubs\\Server"), "Server.dll");
+            var start = new ProcessStartInfo("dotnet", "\"" + dll + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            start.Environment["MYVEHICLES_URLS"] = Api;
+            start.Environment["MYVEHICLES_DB"] = Path.Combine(Folder, "myvehicles.db");
+            server = Process.Start(start);
+            server.OutputDataReceived += (s, e) => { };
+            server.ErrorDataReceived += (s, e) => { };
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+            using (var http = new HttpClient())
+                for (int i = 0; i < 200; i++)
+                {
+                    try { http.GetAsync(Api + "/api/thinItems/41%E2%9D%960").Result.EnsureSuccessStatusCode(); return; }
+                    catch (Exception) { Thread.Sleep(100); }
+                }
+            throw new InvalidOperationException("the server did not start: " + dll);
+        }
+
+        public void StopServer()
+        {
+            if (server == null || server.HasExited) return;
+            server.Kill(true);
+            server.WaitForExit();
+        }
+
+        public PhoneHost StartPhone() => PhoneHost.Start(Api);
+
+        public void Dispose()
+        {
+            StopServer();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<ServerFixture> { }
+}
