@@ -25,26 +25,6 @@ namespace myvehicles.CustomViews
         Button btnHuy_popup, btnDongY_popup;
         ActivityIndicator imgLoading;
 
-        public ChiTieuView()
-        {
-            InitializeComponent();
-        }
-
-        // Phần xử lý chi tiêu chưa có: các handler của layout tạm để trống.
-        private void btnBack_Clicked(object sender, EventArgs e) { }
-        private void btnMoi_Clicked(object sender, EventArgs e) { }
-        private void dteTuNgay_DateSelected(object sender, DateChangedEventArgs e) { }
-        private void dteTuNgay_Unfocused(object sender, FocusEventArgs e) { }
-        private void dteDenNgay_DateSelected(object sender, DateChangedEventArgs e) { }
-        private void dteDenNgay_Unfocused(object sender, FocusEventArgs e) { }
-        private void btnChonXe_Clicked(object sender, EventArgs e) { }
-        private void lst_ItemTapped(object sender, ItemTappedEventArgs e) { }
-        private void BtnBack_combobox_Clicked(object sender, EventArgs e) { }
-        private void Lst_combobox_ItemTapped(object sender, ItemTappedEventArgs e) { }
-        private void btnHuy_Popup_Clicked(object sender, EventArgs e) { }
-        private void btnDongY_Popup_Clicked(object sender, EventArgs e) { }
-        private void BtnThuLaiKetNoi_Clicked(object sender, EventArgs e) { }
-
         /// <summary>
         /// Builds the layout in code; later children of abs stack above earlier ones, so popup,
         /// loading and no-connection screens cover the main screen.

@@ -115,6 +115,12 @@ namespace Phone
                         names[named] = field.Name;
             names.TryGetValue(element, out var name);
             bool tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+            // An element without a name shows the handler it is wired to, e.g. "(btnBack_Clicked)".
+            if (name == null)
+            {
+                var handler = Handler(element, "Clicked") ?? (tappable ? Handler(((View)element).GestureRecognizers.OfType<TapGestureRecognizer>().First(), "Tapped") : null);
+                if (handler != null) name = "(" + handler + ")";
+            }
             string kind = null, text = null;
             switch (element)
             {
@@ -123,6 +129,12 @@ namespace Phone
                 case Editor editor: kind = "Editor"; text = editor.Text; break;
                 case Button button: kind = "Button"; text = button.Text; break;
                 case ImageButton imageButton: kind = "ImageButton"; text = (imageButton.Source as FileImageSource)?.File; break;
+                case Xamarin.Forms.Maps.Map map:
+                    kind = "Map";
+                    var centre = map.VisibleRegion?.Center;
+                    text = (centre == null ? "" : centre.Value.Latitude.ToString("0.0000", System.Globalization.CultureInfo.InvariantCulture) + "," + centre.Value.Longitude.ToString("0.0000", System.Globalization.CultureInfo.InvariantCulture))
+                        + " pins: " + string.Join(", ", map.Pins.Select(p => p.Label));
+                    break;
                 case myvehicles.AdMobView ad: kind = "Ad"; text = "banner " + ad.AdUnitId; break;
                 case Switch sw: kind = "Switch"; text = sw.IsToggled ? "on" : "off"; break;
                 case Picker picker: kind = "Picker"; text = picker.SelectedItem?.ToString(); break;
@@ -133,11 +145,23 @@ namespace Phone
                         items.Add(new ScreenItem { Kind = "Row", Name = name + "[" + i + "]", Text = CellText(cells[i]), Element = cells[i], List = list, Row = i });
                     return;
             }
+            if (kind == "Label" && string.IsNullOrEmpty(text) && !tappable) kind = null;
             if (kind == null && tappable) kind = "Tap";
             if (kind != null)
                 items.Add(new ScreenItem { Kind = kind + (tappable && kind != "Tap" ? "(tap)" : ""), Name = name, Text = text, Element = element });
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Walk(child, items, names);
+        }
+
+        static string Handler(object source, string eventName)
+        {
+            for (var type = source.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(eventName, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field != null)
+                    return (field.GetValue(source) as Delegate)?.GetInvocationList().Select(d => d.Method.Name).FirstOrDefault(n => !n.StartsWith("<"));
+            }
+            return null;
         }
 
         static string CellText(Cell cell)
@@ -160,7 +184,7 @@ namespace Phone
         public int Find(string nameOrText)
         {
             var items = Screen();
-            var item = items.FirstOrDefault(i => i.Name == nameOrText) ?? items.FirstOrDefault(i => i.Text != null && i.Text.Contains(nameOrText));
+            var item = items.FirstOrDefault(i => i.Name == nameOrText || i.Name == "(" + nameOrText + ")") ?? items.FirstOrDefault(i => i.Text != null && i.Text.Contains(nameOrText));
             if (item == null) throw new ArgumentException("'" + nameOrText + "' is not on the screen:\n" + Show());
             return item.Number;
         }
