@@ -168,13 +168,12 @@ namespace myvehicles.CustomViews
 
         }
         /// <summary>
-        /// OnParentSet also runs when the view is removed and Parent becomes null, so the loading
-        /// overlay turns on then as well. Because this is async void, the caller cannot catch an
-        /// exception from ControlData.
+        /// Only the base behaviour: ControlData here turned the loading overlay on and collapsed
+        /// the top and bottom rows (the create, finish and update buttons) whenever the view was shown.
         /// </summary>
-        protected async override void OnParentSet()
+        protected override void OnParentSet()
         {
-            await ControlData();
+            base.OnParentSet();
         }
 
         async Task ControlData()
@@ -1438,6 +1437,7 @@ namespace myvehicles.CustomViews
                 SelectionMode = ListViewSelectionMode.None,
                 RowHeight = 50
             };
+            lst_combobox.ItemTemplate = LoadDataTemplate();
             lst_combobox.ItemTapped += Lst_combobox_ItemTapped;
             Place(gridCombobox, lst_combobox, 0, 2, 3);
 

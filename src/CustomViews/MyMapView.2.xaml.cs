@@ -499,6 +499,7 @@ namespace myvehicles.CustomViews
             {
 
             }
+            Load_NgonNgu();
         }
 
         private async void PhuongTien_menu_Clicked(object sender, EventArgs e)

@@ -313,7 +313,7 @@ namespace myvehicles.CustomViews
                 cell.Children.Add(st, new Rectangle(0, 0, 0, 0));
                 return new ViewCell() { View = cell };
             });
-            lstDanhSachTin.ItemTemplate = template;
+            lstDanhSachTin.ItemTemplate = new DataTemplate(LoadDataTemplate);
 
 
             absDanhSachTin.Children.Add(lstDanhSachTin);
@@ -472,7 +472,7 @@ namespace myvehicles.CustomViews
                 cell.Children.Add(img1, 0, 0);
 
                 Label lb_Ten1 = new Label { FontAttributes = FontAttributes.Bold, LineBreakMode = LineBreakMode.TailTruncation, VerticalTextAlignment = TextAlignment.Center, Text = "", Margin = new Thickness(10, 0, 10, 0) };
-                var cellBinding = new Binding("combobox_title");
+                var cellBinding = new Binding("noiDung");
                 lb_Ten1.SetBinding(Label.TextProperty, cellBinding);
 
                 cell.Children.Add(lb_Ten1, 0, 0);

@@ -182,7 +182,7 @@ namespace myvehicles.CustomViews
         }
         private async void BtnThuLaiKetNoi_Clicked(object sender, EventArgs e)
         {
-            // Retrying only stores the same ids and state again; it sends no request.
+            // Retrying loads the screen again with the same ids and state.
             LoadAsync(id_phuongtien, id_user, trangthai, id_baoduong);
         }
         private void btnBack_Clicked(object sender, EventArgs e)
@@ -353,7 +353,7 @@ namespace myvehicles.CustomViews
                         int sokm_tb = (30 * (sokmnhap - sokm_cu)) / (t.Subtract(date_sokm_cu)).Days;
 
                         // Km trung bình thay đổi hơn 15% thì mới thông báo để hỏi chủ xe có cập nhật lại số km trung bình trên 1 tháng hay không?
-                        if (sokm_tb > sokm_cu * 1.15 || sokm_tb < sokm_cu * 0.85)
+                        if (sokm_tb > Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"]) * 1.15 || sokm_tb < Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"]) * 0.85)
                         {
                             // This flag stays false while the popup text is filled in by code, so
                             // txtSokmTB_popup_TextChanged ignores those assignments. It is set
@@ -369,6 +369,7 @@ namespace myvehicles.CustomViews
                                 lbPopup.Text = "Would you like to update your average number of km/one month as:";
                                 txtSokmTB_popup.Text = sokm_tb.ToString("N0") + "(km)";
                             }
+                            ((AbsoluteLayout)abs).Children.Add(absPopup);
                             absPopup.IsVisible = true;
                             isThayDoiSokmTB_popup = true;
 

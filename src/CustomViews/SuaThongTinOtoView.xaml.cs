@@ -370,7 +370,7 @@ namespace myvehicles.CustomViews
                 dt_.Dispose();
                 // Reads from dt_ after it has already been disposed.
                 int sokmbatdau = Convert.ToInt32(dt_.Rows[0]["sokm_batdau"].ToString());
-                int sokmketthuc = Convert.ToInt32(dt_.Rows[0]["sokm_ketthuc"].ToString());
+                int sokmketthuc = Convert.ToInt32(dt.Rows[i]["sokm_ketthuc"].ToString());
                 // Days until the next service assume a 30-day month: e.g. service due at 15,000
                 // km, odometer 12,000 km, 500 km a month gives (15000-12000)*30/500 = 180 days.
                 // Integer division truncates, an odometer past the end km gives a negative count

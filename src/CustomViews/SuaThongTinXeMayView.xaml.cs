@@ -457,7 +457,7 @@ namespace myvehicles.CustomViews
                 // DataTable.Dispose does not clear its rows.
                 int sokm_batdau = Convert.ToInt32(dtkh.Rows[0]["sokm_batdau"].ToString());
 
-                int sokm_ketthuc = Convert.ToInt32(dtkh.Rows[0]["sokm_ketthuc"].ToString());
+                int sokm_ketthuc = Convert.ToInt32(dtbd.Rows[i]["sokm_ketthuc"].ToString());
 
 
                 // Days until the service falls due: the km still left before its end mark, turned

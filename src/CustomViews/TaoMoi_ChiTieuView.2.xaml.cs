@@ -1079,7 +1079,7 @@ namespace myvehicles.CustomViews
                 IsEnabled = false,
                 Padding = new Thickness(0)
             };
-            btnTraCuu.Clicked += btnDongY_Clicked;
+            btnTraCuu.Clicked += Button_Clicked;
             AddToGrid(gridNut, btnTraCuu, 0, 3);
             AddToGrid(gridForm, gridNut, 5, 0, 1, 3);
 
@@ -1091,6 +1091,8 @@ namespace myvehicles.CustomViews
                 BtnBack_combobox1_Clicked, Lst_combobox1_ItemTapped);
             gridCombobox2 = CreateCombobox(out row_gridCombobox2, out lbTitle_combobox2, out btnBack_combobox2, out lst_combobox2,
                 BtnBack_combobox2_Clicked, Lst_combobox2_ItemTapped);
+            lst_combobox1.ItemTemplate = new DataTemplate(new XeTemplate().LoadDataTemplate);
+            lst_combobox2.ItemTemplate = new DataTemplate(new NoiDungTemplate().LoadDataTemplate);
 
             // Loading overlay
             grid_loading = new Grid
@@ -1173,7 +1175,7 @@ namespace myvehicles.CustomViews
 
         /// <summary>
         /// Builds a full-screen selection overlay: a title row with a back arrow, then a list of
-        /// items bound by DisplayName. The caller receives the row, title, back image and list
+        /// items, whose row template the caller sets. The caller receives the row, title, back image and list
         /// through out parameters.
         /// </summary>
         private Grid CreateCombobox(out RowDefinition row, out Label title, out CachedImage back, out ListView list,

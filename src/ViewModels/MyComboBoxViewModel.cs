@@ -8,12 +8,5 @@ namespace myvehicles.ViewModels
         public int id_noiDung { get; set; }
         public string noiDung { get; set; }
         public string ma { get; set; }
-        /// <summary>
-        /// The title that the map's news-type picker binds; it is the same text as noiDung.
-        /// </summary>
-        public string combobox_title
-        {
-            get { return noiDung; }
-        }
     }
 }

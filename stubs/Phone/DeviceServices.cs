@@ -2,11 +2,9 @@
 // app store (every purchase and restore answers unpaid), ads (shown as a line of text), the audio
 // player (prints the clip it plays) and the toast messages.
 using System;
-using System.Collections.Generic;
 using myvehicles;
 using myvehicles.Models;
 using myvehicles.Services;
-using myvehicles.StaticClasses;
 using myvehicles.Structs;
 using Xamarin.Forms;
 
@@ -38,33 +36,18 @@ namespace Phone
         }
     }
 
-    /// <summary>The store: nothing is paid for. Only a test's own call to <see cref="MarkBought"/> makes a product owned.</summary>
-    public class Store : IInAppService
+    /// <summary>The store: nothing is paid for, so no purchase or restore ever owns a product.</summary>
+    class Store : IInAppService
     {
-        static readonly HashSet<string> bought = new HashSet<string>();
         public event Action OnPurchaseProduct;
         public event Action OnRestoreProducts;
 
-        public static void MarkBought(string productId) => bought.Add(productId);
-
-        public void PurchaseProduct(string productId)
-        {
-            if (!bought.Contains(productId)) { PhoneHost.Print("Store: " + productId + " not bought (unpaid)"); return; }
-            Own(productId);
-            OnPurchaseProduct?.Invoke();
-        }
+        public void PurchaseProduct(string productId) => PhoneHost.Print("Store: " + productId + " not bought (unpaid)");
 
         public void RestoreProducts()
         {
-            foreach (var productId in bought) Own(productId);
-            PhoneHost.Print("Store: restored " + bought.Count + " product(s)");
+            PhoneHost.Print("Store: no product to restore");
             OnRestoreProducts?.Invoke();
-        }
-
-        static void Own(string productId)
-        {
-            if (productId == clsProductID.proId) Settings.IsPro = true;
-            if (productId == clsProductID.skipAdsId) Settings.BoQuaQuangCao = true;
         }
     }
 

@@ -73,7 +73,10 @@ namespace Phone
             {
                 phone.App = new myvehicles.App();
                 var page = phone.App.MainPage;
+                page.IsPlatformEnabled = true;   // as a renderer does: DisplayAlert is sent only then
                 page.Layout(new Rectangle(0, 0, Width, Height));
+                if (page is ContentPage content && content.Content != null) content.Content.IsPlatformEnabled = true;
+                page.ForceLayout();   // as a renderer does: lays out the content the page set while being sized
                 phone.App.SendStart();
                 page.SendAppearing();
             }, null);

@@ -53,9 +53,10 @@ namespace Phone
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
+            var phone = PhoneHost.Current;   // a timer ends with its app, when the next phone starts
             timer = new Timer(_ => ui.Post(__ =>
             {
-                if (!callback()) timer.Dispose();
+                if (phone != PhoneHost.Current || !callback()) timer.Dispose();
                 else timer.Change(interval, Timeout.InfiniteTimeSpan);
             }, null), null, interval, Timeout.InfiniteTimeSpan);
         }
