@@ -85,7 +85,6 @@ namespace Phone
         }
 
         public void Sleep() { ui.Send(_ => App.SendSleepAsync().Wait(), null); Wait(); }
-        public void Resume() { ui.Send(_ => App.SendResume(), null); Wait(); }
 
         void Wait() => ui.WaitIdle(() => question != null);
 
@@ -243,8 +242,6 @@ namespace Phone
         }
 
         public void Back() => Do(() => App.MainPage.SendBackButtonPressed());
-
-        public bool Asking => question != null;
 
         public void Answer(bool yes)
         {

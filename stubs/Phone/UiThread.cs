@@ -31,7 +31,6 @@ namespace Phone
         }
 
         public bool IsCurrent => Thread.CurrentThread == thread;
-        public int Operations => operations;
 
         void Run()
         {

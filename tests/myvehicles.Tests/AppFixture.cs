@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Phone;
 using Xunit;
 
@@ -61,6 +62,13 @@ namespace myvehicles.Tests
         }
 
         public PhoneHost StartPhone() => PhoneHost.Start(Api);
+
+        /// <summary>Test setup straight through the backend: a code and its arguments, joined by ❖; answers "name".</summary>
+        public string Code(params object[] parts)
+        {
+            using (var http = new HttpClient())
+                return (string)JObject.Parse(http.GetStringAsync(Api + "/api/thinItems/" + Uri.EscapeDataString(string.Join("❖", parts))).Result)["name"];
+        }
 
         public void Dispose()
         {

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
 using Phone;
 using Xamarin.Forms;
 using Xunit;
@@ -14,18 +12,11 @@ namespace myvehicles.Tests
         readonly ServerFixture server;
         public ExpenseTests(ServerFixture server) { this.server = server; }
 
-        // The answer's "name" of a backend code.
-        string Get(string key)
-        {
-            using (var http = new HttpClient())
-                return JsonDocument.Parse(http.GetStringAsync(server.Api + "/api/thinItems/" + Uri.EscapeDataString(key)).Result).RootElement.GetProperty("name").GetString();
-        }
-
         // A motorbike of user 1 with a unique plate, added through the backend; returns its id.
         string AddVehicle(out string plate)
         {
             plate = "29E-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            return Get("31❖12000❖800❖1800❖1❖Wave❖" + plate + "❖❖1");
+            return server.Code("31❖12000❖800❖1800❖1❖Wave❖" + plate + "❖❖1");
         }
 
         // Home → menu → "Thu nhập": the expense list.
@@ -74,9 +65,9 @@ namespace myvehicles.Tests
         public void J21_ListExpenses_OfAVehicleBetweenTwoDates_WithTheTotal()
         {
             string id = AddVehicle(out string plate);
-            Get("47❖1❖" + id + "❖150000❖2024❖3❖5");    // Xăng, in range
-            Get("47❖14❖" + id + "❖500000❖2024❖3❖31");  // Chở khách (income), in range
-            Get("47❖9❖" + id + "❖70000❖2024❖4❖1");     // Ăn uống, after the range
+            server.Code("47❖1❖" + id + "❖150000❖2024❖3❖5");    // Xăng, in range
+            server.Code("47❖14❖" + id + "❖500000❖2024❖3❖31");  // Chở khách (income), in range
+            server.Code("47❖9❖" + id + "❖70000❖2024❖4❖1");     // Ăn uống, after the range
             var phone = server.StartPhone();
             OpenExpenses(phone);
             PickVehicle(phone, plate);

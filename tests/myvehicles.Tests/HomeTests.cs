@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using myvehicles.CustomViews;
@@ -24,14 +23,8 @@ namespace myvehicles.Tests
         static int n;
         static string U() => DateTime.Now.ToString("HHmmss") + (++n);
 
-        // Test setup straight through the backend: a code and its arguments, answering "name".
-        string Api(params object[] parts)
-        {
-            using (var http = new HttpClient())
-                return (string)JObject.Parse(http.GetStringAsync(server.Api + "/api/thinItems/" + Uri.EscapeDataString(string.Join("❖", parts))).Result)["name"];
-        }
         // An alert another user reported (code 51), at a place near the phone's GPS (21.0285,105.8542) or far from it.
-        void Report(int type, string place, string lat = "21.03", string lon = "105.85") => Api(51, type, 7, lat, lon, place, "");
+        void Report(int type, string place, string lat = "21.03", string lon = "105.85") => server.Code(51, type, 7, lat, lon, place, "");
 
         static ScreenItem El(PhoneHost p, string name) => p.Screen().First(i => i.Name == name);
         static string[] Rows(PhoneHost p, string list) => p.Screen().Where(i => i.Name?.StartsWith(list + "[") == true).Select(i => i.Text).ToArray();
@@ -101,7 +94,7 @@ namespace myvehicles.Tests
             phone.Tap(phone.Screen().First(i => i.Name?.StartsWith("lst_combobox[") == true && i.Text == "Tắc đường").Number);
             Assert.Empty(Rows(phone, "lst_combobox"));
             Assert.Equal(before + 1, Rows(phone, "lstDanhSachTin").Count(r => r.StartsWith("Tắc đường |")));
-            var stored = JArray.Parse(Api(50, "21.0285", "105.8542"))[0];
+            var stored = JArray.Parse(server.Code(50, "21.0285", "105.8542"))[0];
             Assert.Equal(new[] { "1", "21.0285", "105.8542", " - - " },
                 new[] { "id_loaitin", "latitude", "longitude", "noidung" }.Select(c => stored[c].ToString()));
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Phone;
@@ -18,20 +17,14 @@ namespace myvehicles.Tests
 
         static string Km(int km) => km.ToString("N0");
 
-        // Test setup through the backend's codes: the reply's "name".
-        string Api(params object[] parts)
-        {
-            using (var http = new HttpClient())
-                return (string)JObject.Parse(http.GetStringAsync(server.Api + "/api/thinItems/" + Uri.EscapeDataString(string.Join("❖", parts))).Result)["name"];
-        }
-        JObject Row(params object[] parts) => (JObject)JArray.Parse(Api(parts))[0];
+        JObject Row(params object[] parts) => (JObject)JArray.Parse(server.Code(parts))[0];
 
         // A motorbike (code 31). daysOld > 0 backdates its first reading, which no code can do: the
         // average-km question needs a reading at least a day old (code 12).
         (string plate, string id) Xe(int km, int avg = 1000, int daysOld = 0)
         {
             string plate = "ODO-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            string id = Api(31, km, avg, 0, StaticClasses.Settings.id_user_myvehicles, "Xe " + plate, plate, "", 1);
+            string id = server.Code(31, km, avg, 0, StaticClasses.Settings.id_user_myvehicles, "Xe " + plate, plate, "", 1);
             if (daysOld > 0)
                 using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
                 {
@@ -47,7 +40,7 @@ namespace myvehicles.Tests
         string Dau(string id, int km1, int km2)
         {
             DateTime d1 = DateTime.Today.AddDays(-30), d2 = DateTime.Today.AddDays(15);
-            return Api(25, d1.Year, d1.Month, d1.Day, d2.Year, d2.Month, d2.Day, km1, km2, id, 1);
+            return server.Code(25, d1.Year, d1.Month, d1.Day, d2.Year, d2.Month, d2.Day, km1, km2, id, 1);
         }
 
         // A new phone on home, then these taps (element names or texts).
@@ -213,7 +206,7 @@ namespace myvehicles.Tests
             DongThongBao(p);
             p.Tap(p.Find("btnTaoMoi"));
             Assert.Contains("Thời gian lần trước phải nhỏ hơn thời gian lần tiếp", p.Show());
-            Assert.Equal("[]", Api(19, id));
+            Assert.Equal("[]", server.Code(19, id));
         }
 
         // The question shows only when the new monthly average differs from the vehicle's by more than 15 %.

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using Newtonsoft.Json.Linq;
 using Phone;
 using Xamarin.Forms;
 using Xunit;
@@ -20,18 +18,12 @@ namespace myvehicles.Tests
         static readonly string[] Bike = { "txtBienSo_xemay", "txtTen_xemay", "txtSoKM_xemay", "txtNhieuLieuTieuThu_xemay", "txtSoKmTrungBinhDi1Thang_xemay" };
         static readonly string[] Car = { "txtTen", "txtBienSo", "txtSoTem", "txtSoKmDaDi", "txtNhieuLieuTieuThu_oto", "txtSoKmTrungBinhDi1Thang_oto" };
 
-        // Test setup straight through the backend (code and arguments; answers "name"): vehicles (31) and maintenance items (25).
-        string Api(params object[] parts)
-        {
-            using (var http = new HttpClient())
-                return (string)JObject.Parse(http.GetStringAsync(server.Api + "/api/thinItems/" + Uri.EscapeDataString(string.Join("❖", parts))).Result)["name"];
-        }
         string NewVehicle(int kind, string name, string plate, string serial = "", int km = 12000, int avg = 800) =>
-            Api(31, km, avg, 1800, StaticClasses.Settings.id_user_myvehicles, name, plate, serial, kind);
+            server.Code(31, km, avg, 1800, StaticClasses.Settings.id_user_myvehicles, name, plate, serial, kind);
         void NewItem(string id, int type, int days, int km1, int km2)
         {
             var due = DateTime.Today.AddDays(days);
-            Api(25, 2025, 1, 1, due.Year, due.Month, due.Day, km1, km2, id, type);
+            server.Code(25, 2025, 1, 1, due.Year, due.Month, due.Day, km1, km2, id, type);
         }
 
         PhoneHost List()
@@ -68,7 +60,7 @@ namespace myvehicles.Tests
             string u = U();
             NewVehicle(1, "Bike" + u, "29B-" + u);
             NewVehicle(2, "Car" + u, "30C-" + u, "S" + u, 7500);
-            Api(46, NewVehicle(1, "Gone" + u, "29D-" + u));
+            server.Code(46, NewVehicle(1, "Gone" + u, "29D-" + u));
             var p = List();
             Assert.Contains("Bike" + u + " | 29B-" + u + " | 12,000", p.Show());
             Assert.Contains("Car" + u + " | 30C-" + u + " | 7,500", p.Show());
@@ -253,7 +245,7 @@ namespace myvehicles.Tests
             p.Tap(p.Find(kind == 1 ? "btnLuu_xemay" : "btnTraCuu"));
             Assert.Equal(new[] { "[Thông báo] " + message }, p.Output.Where(o => o.StartsWith("[")));
             Assert.Contains(kind == 1 ? "Chi tiết xe máy" : "Chi tiết ô tô", p.Show());
-            Assert.Contains("\"sokm\":12000", Api(10, id));
+            Assert.Contains("\"sokm\":12000", server.Code(10, id));
         }
     }
 }
