@@ -94,7 +94,7 @@ sealed class Codes(SqliteConnection c)
                 if (N(1) is not { } id || N(2) is not { } days || Math.Abs(days) > 1_000_000) return NotDone;
                 int n = Exec("UPDATE baoduong SET songaycachnhau = $1, thoigianketthuc = $2 WHERE id_baoduong = $0",
                              id, days, Stamp(DateTime.Today.AddDays(days)));
-                return new(n > 0 ? "1" : "0", n.ToString());
+                return Done(n);
             }
             case 21:
                 return T("SELECT p.id_phuongtien, p.id_loaiphuongtien, l.tenloaiphuongtien_vi, l.tenloaiphuongtien_en, p.ten, p.bienso, " +
@@ -117,7 +117,7 @@ sealed class Codes(SqliteConnection c)
                     return NotDone;
                 int n = Exec("UPDATE baoduong SET thoigianbatdau = $1, thoigianketthuc = $2, sokm_batdau = $3, sokm_ketthuc = $4, " +
                              "songaycachnhau = $5 WHERE id_baoduong = $0", id, Stamp(from), Stamp(to), k1, k2, (to - DateTime.Today).Days);
-                return new(n > 0 ? "1" : "0", n.ToString());
+                return Done(n);
             }
             case 25: // new record; the vehicle's other active record of that type is closed
             {
@@ -182,26 +182,26 @@ sealed class Codes(SqliteConnection c)
                 if (N(1) is not { } id || N(2) is not { } avg || N(3) is not { } fuel) return NotDone;
                 int n = Exec("UPDATE phuongtien SET sokmtrungbinh1thang = max(1, $1), sonhienlieutieuhao100km = max(0, $2) " +
                              "WHERE id_phuongtien = $0", id, avg, fuel);
-                return new(n > 0 ? "1" : "0", n.ToString());
+                return Done(n);
             }
             case 44: // id_baoduong❖year❖month❖<the date in the phone's culture>
             {
                 if (N(1) is not { } id || DayIn(N(2), N(3), Join(4, 0)) is not { } due) return NotDone;
                 int n = Exec("UPDATE baoduong SET thoigianketthuc = $1, songaycachnhau = $2 WHERE id_baoduong = $0",
                              id, Stamp(due), (due - DateTime.Today).Days);
-                return new(n > 0 ? "1" : "0", n.ToString());
+                return Done(n);
             }
             case 45: // id❖avg❖fuel❖ten… (the name is the rest of the key)
             {
                 if (N(1) is not { } id || N(2) is not { } avg || N(3) is not { } fuel) return NotDone;
                 int n = Exec("UPDATE phuongtien SET sokmtrungbinh1thang = max(1, $1), sonhienlieutieuhao100km = max(0, $2), ten = $3 " +
                              "WHERE id_phuongtien = $0", id, avg, fuel, Join(4, 0));
-                return new(n > 0 ? "1" : "0", n.ToString());
+                return Done(n);
             }
             case 46:
             {
                 int n = Exec("UPDATE phuongtien SET tontai = 0 WHERE id_phuongtien = $0", N(1));
-                return new(n > 0 ? "1" : "0", n.ToString());
+                return Done(n);
             }
             case 47: // id_loaichitieu❖id_phuongtien❖sotien❖y❖m❖d
             {
@@ -255,6 +255,9 @@ sealed class Codes(SqliteConnection c)
                 return new(null, "[]", 404);
         }
     }
+
+    // An update's answer: "1" and the number of rows changed, "0" when it found nothing.
+    static Reply Done(int n) => new(n > 0 ? "1" : "0", n.ToString());
 
     static string Stamp(DateTime t) => t.ToString("yyyy-MM-dd'T'HH:mm:ss", Inv);
 
