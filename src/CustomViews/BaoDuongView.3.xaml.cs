@@ -25,10 +25,10 @@ namespace myvehicles.CustomViews
         /// </summary>
         private async Task LoadComboboxAsync()
         {
-            if (!isDcChonLoaiBaoDuong)
+            if (isDcChonLoaiBaoDuong)
             {
-                // Unless a type choice is still allowed, the previous record id is dropped so a
-                // new pick does not carry it over.
+                // While a type choice is still allowed, the previous record id is dropped so a
+                // new pick does not carry it over; a locked type keeps its record id.
                 id_baoDuong = 0;
             }
             if (trangThai == 1)

@@ -165,6 +165,22 @@ namespace myvehicles.Tests
         }
 
         [Fact]
+        public void LockedType_RetryAfterLostConnection_ReloadsTheSameItem()
+        {
+            var (plate, id) = Xe(12000);
+            Dau(id, 12000, 13500);
+            var p = MoDau(plate);
+            NhapKm(p, 12000);
+            p.Tap(p.Find("btnLoaiBaoDuong"));   // locked: only a notice
+            DongThongBao(p);
+            server.StopServer();
+            try { p.Tap(p.Find("btnHoanThanh")); Assert.Contains("THỬ LẠI", p.Show()); }
+            finally { server.StartServer(); }
+            p.Tap(p.Find("THỬ LẠI"));
+            Assert.Equal("Cập nhật bảo trì, bảo dưỡng", Text(p, "lbTitle"));
+        }
+
+        [Fact]
         public void OdoEntry_RefusesSmallerReading_AndNoVehicle()
         {
             var (plate, id) = Xe(10000);
