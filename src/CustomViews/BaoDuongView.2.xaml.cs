@@ -218,7 +218,7 @@ namespace myvehicles.CustomViews
             // year/month/day (today), expected year/month/day, start odometer (_know), expected
             // odometer, vehicle id, maintenance type id. "(km)" is stripped because the popup text
             // may carry that suffix.
-            await App.ThinManager.GetDataAsync("25❖" +
+            string key = "25❖" +
                                                         today.Date.Year.ToString() + "❖" +
                                                         today.Date.Month.ToString() + "❖" +
                                                         today.Date.Day.ToString() + "❖" +
@@ -228,10 +228,20 @@ namespace myvehicles.CustomViews
                                                         _know.ToString() + "❖" +
                                                         Convert.ToInt32(txtSoODODuKien_popup.Text.TrimEnd().TrimStart().Replace(",", "").Replace(".", "").Replace("(km)", "")).ToString() + "❖" +
                                                         id_phuongtien.ToString() + "❖" +
-                                                        id_loaibaoduong.ToString());
+                                                        id_loaibaoduong.ToString();
+            ThinItem item = await App.ThinManager.GetDataAsync(key);
+            if (item.Id == null)
+            {
+                if (Device.RuntimePlatform == Device.iOS) _ = Connectivity.NetworkAccess;
+                item = await App.ThinManager.GetDataAsync(key);
+                if (item.Id == null)
+                {
+                    Load_MatKetNoi();
+                    return;
+                }
+            }
             if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
             {
-                // Success is reported without checking the returned item.
                 ThongBao.Invoke("Thành công", null);
             }
             else if (Settings.NgonNgu.Equals("TiengAnh", StringComparison.OrdinalIgnoreCase))
@@ -348,7 +358,7 @@ namespace myvehicles.CustomViews
             }
             // Uses the same code-25 layout as the popup confirm, but takes its dates and both
             // odometer readings from the form.
-            ThinItem item = await App.ThinManager.GetDataAsync("25❖" +
+            string key = "25❖" +
                                                         dteThoiGianTruoc.Date.Year.ToString() + "❖" +
                                                         dteThoiGianTruoc.Date.Month.ToString() + "❖" +
                                                         dteThoiGianTruoc.Date.Day.ToString() + "❖" +
@@ -358,7 +368,18 @@ namespace myvehicles.CustomViews
                                                         Convert.ToInt32(txtSoKmTruoc.Text.TrimEnd().TrimStart().Replace(",", "").Replace(".", "")).ToString() + "❖" +
                                                         Convert.ToInt32(txtSoKmSau.Text.TrimEnd().TrimStart().Replace(",", "").Replace(".", "")).ToString() + "❖" +
                                                         id_phuongtien.ToString() + "❖" +
-                                                        id_loaibaoduong.ToString());
+                                                        id_loaibaoduong.ToString();
+            ThinItem item = await App.ThinManager.GetDataAsync(key);
+            if (item.Id == null)
+            {
+                if (Device.RuntimePlatform == Device.iOS) _ = Connectivity.NetworkAccess;
+                item = await App.ThinManager.GetDataAsync(key);
+                if (item.Id == null)
+                {
+                    Load_MatKetNoi();
+                    return;
+                }
+            }
             if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
             {
                 ThongBao.Invoke("Tạo mới thành công!", null);
@@ -522,7 +543,7 @@ namespace myvehicles.CustomViews
             }
             // Request code 24 updates the record identified by id_baoduong. The dates and
             // odometers use the same ❖ order as creation.
-            item = await App.ThinManager.GetDataAsync("24❖" +
+            string key = "24❖" +
                                                          dteThoiGianTruoc.Date.Year.ToString() + "❖" +
                                                          dteThoiGianTruoc.Date.Month.ToString() + "❖" +
                                                          dteThoiGianTruoc.Date.Day.ToString() + "❖" +
@@ -531,7 +552,18 @@ namespace myvehicles.CustomViews
                                                          dteThoiGianSau.Date.Day.ToString() + "❖" +
                                                          oldodo.ToString() + "❖" +
                                                          newodo.ToString() + "❖" +
-                                                         Convert.ToInt32(dttemp.Rows[0]["id_baoduong"].ToString()).ToString());
+                                                         Convert.ToInt32(dttemp.Rows[0]["id_baoduong"].ToString()).ToString();
+            item = await App.ThinManager.GetDataAsync(key);
+            if (item.Id == null)
+            {
+                if (Device.RuntimePlatform == Device.iOS) _ = Connectivity.NetworkAccess;
+                item = await App.ThinManager.GetDataAsync(key);
+                if (item.Id == null)
+                {
+                    Load_MatKetNoi();
+                    return;
+                }
+            }
             if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
             {
                 ThongBao.Invoke("Cập nhật thành công!", null);

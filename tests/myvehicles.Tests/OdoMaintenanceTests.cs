@@ -164,6 +164,21 @@ namespace myvehicles.Tests
             Assert.Equal("Bảo dưỡng, bảo trì", Text(p, "lbTitle"));   // back on the vehicle
         }
 
+        // Without a connection: a failed create shows the retry layer, no success; a retry reloads the open item,
+        // even after its locked type was tapped.
+        [Fact]
+        public void CreateItem_WithoutConnection_ShowsRetry_NotSuccess()
+        {
+            var (plate, id) = Xe(20000);
+            var p = TaoMoi(plate, 20000);
+            p.Type(p.Find("txtSoKmTruoc"), "20000");
+            server.StopServer();
+            try { p.Tap(p.Find("btnTaoMoi")); Assert.Contains("THỬ LẠI", p.Show()); }
+            finally { server.StartServer(); }
+            Assert.DoesNotContain("[Thông báo] Tạo mới thành công!", p.Output);
+            Assert.Equal("[]", server.Code(19, id));
+        }
+
         [Fact]
         public void LockedType_RetryAfterLostConnection_ReloadsTheSameItem()
         {
