@@ -85,6 +85,10 @@ namespace myvehicles.CustomViews
                 lbGach1.Text = " - ";
                 lbGach2.Text = " - ";
                 lbGach3.Text = " - ";
+                lbLoaiXe.Text = "";
+                lbTenXe.Text = "";
+                lbBienSo.Text = "";
+                lbSokm.Text = "";
             }
             else
             {

@@ -195,6 +195,22 @@ namespace myvehicles.Tests
             Assert.Equal("Cập nhật bảo trì, bảo dưỡng", Text(p, "lbTitle"));
         }
 
+        // The ODO screen opened for a vehicle that is gone shows nothing of the vehicle shown before.
+        [Fact]
+        public void OdoEntry_VehicleGone_ShowsNoEarlierVehicle()
+        {
+            var (a, _) = Xe(10000);
+            var (b, idB) = Xe(20000);
+            var p = MoXe(a, "lbCapNhatODO");
+            p.Tap(p.Find("btnBack_Clicked"));
+            p.Tap(p.Find("btnBack_Clicked"));
+            p.Tap(p.Find(b));
+            server.Code(46, idB);   // deleted elsewhere
+            p.Tap(p.Find("btnMenu_Clicked"));
+            p.Tap(p.Find("lbCapNhatODO"));
+            Assert.DoesNotContain(a, p.Show());
+        }
+
         [Fact]
         public void OdoEntry_RefusesSmallerReading_AndNoVehicle()
         {
