@@ -91,9 +91,12 @@ namespace myvehicles.CustomViews
                     // Estimates the days until the next odometer reading is reached, assuming
                     // _sokmtb km are driven per 30 days. For example, newodo 15000, _know 12000
                     // and _sokmtb 1000 give 30 * 3000 / 1000 = 90 days. Integer division truncates
-                    // toward zero, and a _sokmtb of 0 throws outside any try block.
-                    int somephut = 30 * (newodo - _know) / _sokmtb;
-                    dteThoiGianSau.Date = today.AddDays(somephut);
+                    // toward zero; a _sokmtb of 0 leaves the date as it is.
+                    if (_sokmtb != 0)
+                    {
+                        int somephut = 30 * (newodo - _know) / _sokmtb;
+                        dteThoiGianSau.Date = today.AddDays(somephut);
+                    }
                 }
             }
             else if (trangThai == 1)
@@ -102,8 +105,11 @@ namespace myvehicles.CustomViews
                 int newodo = Convert.ToInt32(txtSoKmSau.Text.Replace(",", "").Replace(".", ""));
                 // This is the same 30-day estimate as above, but state 1 recomputes it on every
                 // unfocus. State 2 computes it only the first time imgBanTay2 is shown.
-                int somephut = 30 * (newodo - _know) / _sokmtb;
-                dteThoiGianSau.Date = today.AddDays(somephut);
+                if (_sokmtb != 0)
+                {
+                    int somephut = 30 * (newodo - _know) / _sokmtb;
+                    dteThoiGianSau.Date = today.AddDays(somephut);
+                }
             }
         }
         /// <summary>
@@ -162,9 +168,12 @@ namespace myvehicles.CustomViews
                     int oldodo = Convert.ToInt32(txtSoKmTruoc.Text.Replace(",", "").Replace(".", "")) + sokm_kyhan;
                     txtSoKmSau.Text = oldodo.ToString("N0");
                     // With 17000, _know 12000 and _sokmtb 1000, this gives 30 * 5000 / 1000 = 150
-                    // days from today.
-                    int somephut = 30 * (oldodo - _know) / _sokmtb;
-                    dteThoiGianSau.Date = today.AddDays(somephut);
+                    // days from today; a _sokmtb of 0 leaves the date as it is.
+                    if (_sokmtb != 0)
+                    {
+                        int somephut = 30 * (oldodo - _know) / _sokmtb;
+                        dteThoiGianSau.Date = today.AddDays(somephut);
+                    }
                     dt.Dispose();
                 }
             }
@@ -189,12 +198,16 @@ namespace myvehicles.CustomViews
                 int oldodo = Convert.ToInt32(txtSoKmTruoc.Text.Replace(",", "").Replace(".", ""));
                 // State 1 back-fills the previous date as well, from the distance between the
                 // entered previous reading and _know. A reading below _know gives a negative day
-                // count, which puts the date in the past.
-                int somephut1 = ((oldodo - _know) * 30) / _sokmtb;
-                dteThoiGianTruoc.Date = today.AddDays(somephut1);
-                // The next date uses previous reading + interval - _know. For example, (12000 +
-                // 5000 - 12000) * 30 / 1000 = 150 days.
-                dteThoiGianSau.Date = today.AddDays(((oldodo + sokm_kyhan - _know) * 30) / _sokmtb);
+                // count, which puts the date in the past. A _sokmtb of 0 leaves both dates as they
+                // are.
+                if (_sokmtb != 0)
+                {
+                    int somephut1 = ((oldodo - _know) * 30) / _sokmtb;
+                    dteThoiGianTruoc.Date = today.AddDays(somephut1);
+                    // The next date uses previous reading + interval - _know. For example, (12000 +
+                    // 5000 - 12000) * 30 / 1000 = 150 days.
+                    dteThoiGianSau.Date = today.AddDays(((oldodo + sokm_kyhan - _know) * 30) / _sokmtb);
+                }
                 txtSoKmSau.Text = (oldodo + sokm_kyhan).ToString("N0");
                 dt.Dispose();
             }
@@ -463,9 +476,13 @@ namespace myvehicles.CustomViews
                 DateTime today = DateTime.Now;
                 // The expected odometer is _know plus the interval. The day estimate therefore
                 // reduces to 30 * interval / _sokmtb. For example, 30 * 5000 / 1000 = 150 days.
+                // A _sokmtb of 0 leaves the expected date as it is.
                 int newodo_ = _know + sokm_kyhan_;
-                int somphut = (30 * (newodo_ - _know)) / _sokmtb;
-                dteThoiGianDuKien_popup.Date = today.AddDays(somphut);
+                if (_sokmtb != 0)
+                {
+                    int somphut = (30 * (newodo_ - _know)) / _sokmtb;
+                    dteThoiGianDuKien_popup.Date = today.AddDays(somphut);
+                }
                 txtSoODODuKien_popup.Text = newodo_.ToString("N0");
                 // The popup is added without a Contains check, unlike the message popup.
                 abs.Children.Add(absPopup);

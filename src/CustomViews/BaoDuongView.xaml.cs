@@ -274,10 +274,13 @@ namespace myvehicles.CustomViews
                 int sokmtiep = System.Convert.ToInt32(txtSoKmTruoc.Text.Replace(",", "").Replace(".", "")) + sk;
                 txtSoKmSau.Text = sokmtiep.ToString("N0");
                 // Days until the next due reading at the monthly average; e.g. due 21,200, current
-                // 20,000 and 900 km a month gives 1,200*30/900 = 40 days. A zero _sokmtb throws
-                // DivideByZeroException here.
-                int a = (sokmtiep - _know) * 30 / _sokmtb;
-                dteThoiGianSau.Date = d_hientai.AddDays(a);
+                // 20,000 and 900 km a month gives 1,200*30/900 = 40 days. A zero _sokmtb leaves
+                // the next date as it is.
+                if (_sokmtb != 0)
+                {
+                    int a = (sokmtiep - _know) * 30 / _sokmtb;
+                    dteThoiGianSau.Date = d_hientai.AddDays(a);
+                }
                 dt.Dispose();
             }    
         }
