@@ -59,6 +59,8 @@ namespace myvehicles.CustomViews
                         lbPopup_thongbao.Text = "The previous ODO number must be smaller than the next";
                     }
                     absPopup_thongbao.IsVisible = true;
+                    if (!abs.Children.Contains(absPopup_thongbao))
+                        abs.Children.Add(absPopup_thongbao);
                     vienSoKmTruoc.BorderColor = Color.Red;
                     vienSoKmSau.BorderColor = Color.Red;
                     txtSoKmTruoc.TextColor = Color.Red;
