@@ -273,8 +273,22 @@ namespace myvehicles.CustomViews
                     // btnDongY_popup_Clicked.
                     _know = sokmnhap;
                     // This sends the accepted reading for storage before the vehicle data is read
-                    // back.
+                    // back; a save that still has no Id after its retry shows the lost-connection
+                    // layer.
                     thinItem = await App.ThinManager.GetDataAsync("17❖" + this.id_phuongtien + "❖" + sokmnhap);
+                    if (thinItem.Id == null)
+                    {
+                        if (Device.RuntimePlatform == Device.iOS)
+                        {
+                            bool checkInternetStatus = Connectivity.NetworkAccess == NetworkAccess.Internet;
+                        }
+                        thinItem = await App.ThinManager.GetDataAsync("17❖" + this.id_phuongtien + "❖" + sokmnhap);
+                        if (thinItem.Id == null)
+                        {
+                            Load_MatKetNoi();
+                            return;
+                        }
+                    }
                     #region Thay đổi Km - Vào danh sách tình trạng (tablesokm) + Update vào danh sách phương tiện (table phuongtien)
                     // Reads the vehicle's reading row again after the save.
                     thinItem = await App.ThinManager.GetDataAsync("10❖" + this.id_phuongtien);
