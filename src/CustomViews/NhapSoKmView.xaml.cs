@@ -349,10 +349,11 @@ namespace myvehicles.CustomViews
                             return;
                         }
                     }
-                    // When this reply has no rows, no monthly average can be derived, so the flow
-                    // skips the prompt and goes straight to the next screen.
+                    // When this reply has no rows, or its reading is less than a day old, no monthly
+                    // average can be derived, so the flow skips the prompt and goes straight to the
+                    // next screen.
                     DataTable dtsk = JsonConvert.DeserializeObject<DataTable>(thinItem.name);
-                    if (dtsk.Rows.Count > 0)
+                    if (dtsk.Rows.Count > 0 && DateTime.Now.Subtract(Convert.ToDateTime(dtsk.Rows[0]["date"].ToString())).Days > 0)
                     {
                         // Tính số km trên 1 tháng
                         #region Tính số km trên 1 tháng
