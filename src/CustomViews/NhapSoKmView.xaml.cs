@@ -569,7 +569,8 @@ namespace myvehicles.CustomViews
                 // average. For example, sokm_ketthuc 15,000, _know 12,000 and an average of 1,000
                 // give 3,000 * 30 / 1,000 = 90 days. The result is negative when the reading has
                 // already passed sokm_ketthuc. _know is set only in btnDongY_Clicked, so this
-                // relies on that handler having run first.
+                // relies on that handler having run first. An average of 0 leaves the item as it is.
+                if (Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"].ToString()) == 0) continue;
                 int songaycachnhau = ((sokm_ketthuc - this._know) * 30) / Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"].ToString());
                 date_hientai.AddDays(songaycachnhau);
 
