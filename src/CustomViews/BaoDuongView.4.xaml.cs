@@ -81,7 +81,7 @@ namespace myvehicles.CustomViews
         /// Every call adds another subscription, and RemoveEventThongBaoConnect removes one per
         /// call, so the two must be called in pairs.
         /// </summary>
-        void CheckConnect()
+        async void CheckConnect()
         {
             try
             {
@@ -92,7 +92,7 @@ namespace myvehicles.CustomViews
 
                 CrossConnectivity.Current.ConnectivityChanged += OnThongBaoConnectivityChanged;
 
-                var isConnect = CheckConnectionService();
+                var isConnect = await CheckConnectionService();
 
                 if (!isConnect)
                 {
@@ -208,17 +208,16 @@ namespace myvehicles.CustomViews
         }
 
         /// <summary>
-        /// Blocks the calling thread until the reachability check ends, up to the 90000 ms (90 s)
-        /// timeout. Task.Run moves the await off the UI context, so .Result does not wait on the
-        /// thread it is blocking. Any exception, including a faulted task, returns false, so
-        /// callers see errors and offline the same way.
+        /// Awaits the reachability check, up to the 90000 ms (90 s) timeout, without blocking the
+        /// calling thread. Any exception, including a faulted task, returns false, so callers see
+        /// errors and offline the same way.
         /// </summary>
-        bool CheckConnectionService()
+        async Task<bool> CheckConnectionService()
         {
             try
             {
                 var taskCheckConnection = Task.Run(async () => await CrossConnectivity.Current.IsRemoteReachable(string.Format("http://{0}", _registerDataModel.domain_host), 90000));
-                bool _checkConnection = taskCheckConnection.Result;
+                bool _checkConnection = await taskCheckConnection;
                 return _checkConnection;
             }
             catch
@@ -343,7 +342,7 @@ namespace myvehicles.CustomViews
                 case 2:
                     try
                     {
-                        var isConnect = CheckConnectionService();
+                        var isConnect = await CheckConnectionService();
                         if (isConnect)
                         {
                             await DisplayAlert("Thông báo", "Cảm ơn bạn đã sử dụng dịch vụ của Đại lý", "Đồng ý");
@@ -406,7 +405,7 @@ namespace myvehicles.CustomViews
                     thoiGianDuKien = DateTime.Now.Date.AddDays(5);
                 }
 
-                var isConnect = CheckConnectionService();
+                var isConnect = await CheckConnectionService();
 
                 if (isConnect)
                 {
