@@ -525,14 +525,16 @@ namespace myvehicles.CustomViews
                 await DisplayAlert("Thông báo", "Vui lòng nhập số ODO km bảo dưỡng lần trước nếu không nhập thì mặc định là 0", "Đóng");
             }
 
-            if (!decimal.TryParse(txtSoKmTruoc.Text, out var odoLanTruoc))
+            if (!decimal.TryParse(txtSoKmTruoc.Text, out var odoLanTruoc) && !string.IsNullOrEmpty(txtSoKmTruoc.Text))
             {
                 await DisplayAlert("Thông báo", "Số km bảo dưỡng trước phải là một số", "Đóng");
+                return;
             }
 
             if (odoLanTruoc >= lastKm)
             {
                 await DisplayAlert("Thông báo", "Số km lần trước không được lớn hơn số km hiện tại", "Đóng");
+                return;
             }
 
             // A previous date of today or later is replaced by five days before today.
