@@ -283,7 +283,7 @@ namespace myvehicles.CustomViews
             await Task.Delay(100);
             // Animation popup hiển thị từ dưới lên
             await gridCombobox.TranslationYTo(0, gridCombobox.Height, 100, Easing.CubicInOut);
-            if (!isDisplay)
+            if (isDisplay)
             {
                 await gridCombobox.TranslationYTo(row_gridCombobox.Height.Value, row_gridCombobox.Height.Value, 100, Easing.CubicOut);
 
