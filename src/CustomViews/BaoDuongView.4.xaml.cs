@@ -910,13 +910,14 @@ namespace myvehicles.CustomViews
 
         /// <summary>
         /// The parameter tendung hides the field of the same name, so the "Lửng" comparison reads
-        /// the argument. The method runs synchronously and always returns a completed true.
+        /// the field: the Lửng path passes a composite "Lửng - date, km" text as the argument. The
+        /// method runs synchronously and always returns a completed true.
         /// </summary>
         Task<bool> LoadLuuTruSoKmThongTin(string is_iot, string kmbdtruoc, string tgbdtruoc, string kmbdsau, string tendung, string tgsoO, string sokmbd)
         {
             // Do đáp ứng đủ điều kiện bảo dưỡng lửng chưa có cơ sở dữ liệu để lưu trữ thông tin của lần đó nên chỉ có chỗ lưu trữ
             // nên sẽ để giá trị kmbdTruoc = 0 tgbdTruoc = "" để xử lý sau này
-            if (tendung == "Lửng")
+            if (this.tendung == "Lửng")
             {
                 var list_lua_tru_bd_lung = dbService.KiemTraLuuTruBaoDuongLungTheoLanDau(is_iot);
 
