@@ -515,7 +515,7 @@ namespace myvehicles.CustomViews
 
         /// <summary>
         /// Saves the previous-maintenance record. A realodo that does not parse leaves lastKm at 0,
-        /// which is then sent as mile_reservation.
+        /// so the previous-km check stops the save.
         /// </summary>
         private async Task ApiSuaThongTinXeBaoDuong()
         {
