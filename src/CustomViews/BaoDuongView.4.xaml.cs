@@ -1546,7 +1546,7 @@ namespace myvehicles.CustomViews
             abs.Children.Add(grid_loading);
 
             // Mất kết nối
-            grid_matketnoi = new Grid();
+            grid_matketnoi = new Grid { IsVisible = false };
             FillLayout(grid_matketnoi);
             AddColumns(grid_matketnoi, GridLength.Star, Idiom(250, 325), GridLength.Star);
             AddRows(grid_matketnoi, GridLength.Star, Idiom(200, 220), GridLength.Auto, GridLength.Star, Idiom(50, 60), GridLength.Star);

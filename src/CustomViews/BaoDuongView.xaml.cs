@@ -129,6 +129,7 @@ namespace myvehicles.CustomViews
         private void Load_MatKetNoi()
         {
             Loading(false);
+            grid_matketnoi.IsVisible = true;
             if (!abs.Children.Contains(grid_matketnoi)) abs.Children.Add(grid_matketnoi);
             abs.RaiseChild(grid_matketnoi);
         }
