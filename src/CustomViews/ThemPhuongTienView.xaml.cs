@@ -282,10 +282,10 @@ namespace myvehicles.CustomViews
 
             try
             {
-                // Grouping commas and dots are stripped first, because the TextChanged handler
-                // shows this field as "1,000". So "1,000" parses back to 1000. A dot typed as a
-                // decimal mark is also removed: "12.5" becomes 125.
-                SoKmTrungBinhDi1Thang = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_xemay.Text.Replace(",", "").Replace(".", ""));
+                // Commas, dots and the culture's group separator are stripped first, because the
+                // TextChanged handler shows this field as "1,000" (or "1 000"). So it parses back
+                // to 1000. A dot typed as a decimal mark is also removed: "12.5" becomes 125.
+                SoKmTrungBinhDi1Thang = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_xemay.Text.Replace(",", "").Replace(".", "").Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 btnVienSoKmTrungBinh_xemay.BorderColor = Color.Green;
                 lbSoKmTrungBinhDi1Thang_xemay.TextColor = Color.Green;
             }
@@ -316,7 +316,7 @@ namespace myvehicles.CustomViews
             {
                 // Same stripping as the monthly-distance field: the N0 grouping added while typing
                 // is removed before parsing.
-                SoKM = Convert.ToInt32(txtSoKM_xemay.Text.Replace(",", "").Replace(".", ""));
+                SoKM = Convert.ToInt32(txtSoKM_xemay.Text.Replace(",", "").Replace(".", "").Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 btnVienSoKm_xemay.BorderColor = Color.Green;
                 lbSoKM_xemay.TextColor = Color.Green;
             }
@@ -346,8 +346,9 @@ namespace myvehicles.CustomViews
             // Values are joined with '❖' in a fixed order. The plate is upper-cased. The counts
             // are sent as integers, with fuel in thousandths.
             var check_that = await App.ThinManager.GetDataAsync("31❖" + SoKM + "❖" + SoKmTrungBinhDi1Thang + "❖" + NhieuLieuTieuThu + "❖" + id_user + "❖" + txtTen_xemay.Text + "❖" + txtBienSo_xemay.Text.ToUpper() + "❖❖" + 1);
+            // A save that did not go through shows the offline panel and keeps the view open.
+            if (check_that.Id != "1") { Load_MatKetNoi(); return; }
             Loading(false);
-            // Back is raised once the request returns. The returned value is not checked here.
             Back.Invoke(null, null);
         }
 
@@ -355,7 +356,7 @@ namespace myvehicles.CustomViews
         {
             // The current culture's decimal separator replaces both ',' and '.' when the input has
             // a comma. Under a culture that uses ',', "6,5" parses as 6.5.
-            char systemSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyDecimalSeparator[0];
+            char systemSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
 
             double result = 0;
             try
@@ -430,7 +431,7 @@ namespace myvehicles.CustomViews
             }
             try
             {
-                int sokm = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_xemay.Text.Replace(",", "").Replace(".", ""));
+                int sokm = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_xemay.Text.Replace(",", "").Replace(".", "").Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 // Writing Text here raises TextChanged again. On that pass the parsed number and
                 // the formatted text are the same, so the text settles. An entry that does not
                 // parse is left as typed, and saving marks it red.
@@ -451,7 +452,7 @@ namespace myvehicles.CustomViews
             }
             try
             {
-                int sokm = Convert.ToInt32(txtSoKM_xemay.Text.Replace(",", "").Replace(".", ""));
+                int sokm = Convert.ToInt32(txtSoKM_xemay.Text.Replace(",", "").Replace(".", "").Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 txtSoKM_xemay.Text = sokm.ToString("N0");
             }
             catch
