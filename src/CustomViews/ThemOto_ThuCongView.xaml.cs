@@ -248,10 +248,11 @@ namespace myvehicles.CustomViews
             }
             try
             {
-                // Commas and dots are stripped first so the thousands grouping added by the
-                // TextChanged handlers parses back, e.g. "1,000" becomes 1000; a value too large
-                // for Int32 or a non-number lands in the catch and turns the field red.
-                soKm_ = Convert.ToInt32(txtSoKmDaDi.Text.Replace(",", "").Replace(".", ""));
+                // Commas, dots and the culture's group separator are stripped first so the
+                // thousands grouping added by the TextChanged handlers parses back, e.g. "1,000"
+                // or "1 000" becomes 1000; a value too large for Int32 or a non-number lands in
+                // the catch and turns the field red.
+                soKm_ = Convert.ToInt32(txtSoKmDaDi.Text.Replace(",", "").Replace(".", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 btnVienSoKm_oto.BorderColor = Color.Green;
                 lbSoKmDaDi.TextColor = Color.Green;
             }
@@ -263,7 +264,7 @@ namespace myvehicles.CustomViews
             }
             try
             {
-                sokmtrungbinh_ = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_oto.Text.Replace(",", "").Replace(".", ""));
+                sokmtrungbinh_ = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_oto.Text.Replace(",", "").Replace(".", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 btnVienSoKmTrungBinh_oto.BorderColor = Color.Green;
                 lbSoKmTrungBinhDi1Thang_oto.TextColor = Color.Green;
             }
@@ -305,12 +306,11 @@ namespace myvehicles.CustomViews
             {
                 string bienSo = txtBienSo.Text.ToUpper().Trim();
                 string soTemDangKiem = txtSoTem.Text.ToUpper().Trim();
-                // Only one trailing letter is checked, but Replace removes that letter everywhere
-                // in the plate, not just at the end; after ToUpper the lowercase checks below can
+                // Only a trailing T or X is removed; after ToUpper the lowercase checks below can
                 // never match.
-                if (bienSo[bienSo.Length - 1] == 'T') { bienSo = bienSo.Replace("T", ""); }
+                if (bienSo[bienSo.Length - 1] == 'T') { bienSo = bienSo.Remove(bienSo.Length - 1); }
                 if (bienSo[bienSo.Length - 1] == 't') { bienSo = bienSo.Replace("t", ""); }
-                if (bienSo[bienSo.Length - 1] == 'X') { bienSo = bienSo.Replace("X", ""); }
+                if (bienSo[bienSo.Length - 1] == 'X') { bienSo = bienSo.Remove(bienSo.Length - 1); }
                 if (bienSo[bienSo.Length - 1] == 'x') { bienSo = bienSo.Replace("x", ""); }
                 // Request 32 asks whether this plate and serial already exist for the user before
                 // anything is saved; the fields are joined with '❖', so a '❖' typed in any field
@@ -351,9 +351,10 @@ namespace myvehicles.CustomViews
                 }
                 else
                 {
-                    // Request 31 saves the car; its result is not checked, so the view returns
-                    // with Back whether or not the save worked.
+                    // Request 31 saves the car; a save that did not go through shows the
+                    // no-connection panel and keeps the view open.
                     result = await App.ThinManager.GetDataAsync("31❖" + soKm_.ToString() + "❖" + sokmtrungbinh_.ToString() + "❖" + sonhienlieu_.ToString() + "❖" + id_user.ToString() + "❖" + txtTen.Text + "❖" + bienSo + "❖" + soTemDangKiem + "❖" + 2);
+                    if (result.Id != "1") { Load_MatKetNoi(); return; }
                     Loading(false);
                     Back(null, null);
                 }
@@ -361,14 +362,14 @@ namespace myvehicles.CustomViews
         }
         /// <summary>
         /// Tries, in order: invariant parsing when there is no comma; then both separators mapped
-        /// to the current culture's currency decimal separator; then the current culture as is;
+        /// to the current culture's decimal separator; then the current culture as is;
         /// then commas and dots swapped. Null gives 0. If every attempt fails, it throws so the
         /// caller marks the field red.
         /// </summary>
         private double ConvertToDouble(string s)
         {
-            // Only the first character of the culture's currency decimal separator is used.
-            char systemSeparator = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyDecimalSeparator[0];
+            // Only the first character of the culture's decimal separator is used.
+            char systemSeparator = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
             double result = 0;
             try
             {
@@ -432,7 +433,7 @@ namespace myvehicles.CustomViews
             if (txtSoKmDaDi.Text == "") { return; }
             try
             {
-                int s = Convert.ToInt32(txtSoKmDaDi.Text.Replace(",", "").Replace(".", ""));
+                int s = Convert.ToInt32(txtSoKmDaDi.Text.Replace(",", "").Replace(".", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 txtSoKmDaDi.Text = s.ToString("N0");
             }
             catch { }
@@ -442,7 +443,7 @@ namespace myvehicles.CustomViews
             if (txtSoKmTrungBinhDi1Thang_oto.Text == "") { return; }
             try
             {
-                int s = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_oto.Text.Replace(",", "").Replace(".", ""));
+                int s = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_oto.Text.Replace(",", "").Replace(".", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
                 txtSoKmTrungBinhDi1Thang_oto.Text = s.ToString("N0");
             }
             catch { }
