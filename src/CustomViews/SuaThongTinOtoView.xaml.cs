@@ -119,7 +119,7 @@ namespace myvehicles.CustomViews
             // The server keeps fuel use in thousandths per 100 km, so 6500 is shown as 6.5.
             txtNhieuLieuTieuThu_oto.Text = ((double)(ConvertToDouble(dt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000)).ToString();
             // Formatted with "N0", so the text may carry the current culture's group separators
-            // (e.g. 1,500); DongY_LuuLaiAsync strips both ',' and '.' before parsing it back.
+            // (e.g. 1,500); DongY_LuuLaiAsync strips them and both ',' and '.' before parsing it back.
             txtSoKmTrungBinhDi1Thang_oto.Text = Convert.ToInt32(dt.Rows[0]["sokmtrungbinh1thang"].ToString()).ToString("N0");
             txtSoTem.Text = dt.Rows[0]["sotemkiemdinh"].ToString();
 
@@ -148,9 +148,9 @@ namespace myvehicles.CustomViews
         }
         private double ConvertToDouble(string s)
         {
-            // The culture's currency decimal separator is used as the decimal mark when a value
+            // The culture's decimal separator is used as the decimal mark when a value
             // contains a comma.
-            char systemSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyDecimalSeparator[0];
+            char systemSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
             double result=0;
             try
             {
@@ -269,9 +269,9 @@ namespace myvehicles.CustomViews
             Loading(true);
             try
             {
-                // Both ',' and '.' are removed as group separators, so the field must hold whole
+                // ',', '.' and the culture's group separator are removed, so the field must hold whole
                 // kilometres: "1.5" is read as 15, not rejected.
-                soKm_ = Convert.ToInt32(txtSoKmDaDi.Text.Replace(",", "").Replace(".", "") );
+                soKm_ = Convert.ToInt32(txtSoKmDaDi.Text.Replace(",", "").Replace(".", "").Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, "") );
             }
             catch
             {
@@ -288,7 +288,7 @@ namespace myvehicles.CustomViews
             }
             try
             {
-                sokmtrungbinh = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_oto.Text.Replace(",", "").Replace(".", ""));
+                sokmtrungbinh = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_oto.Text.Replace(",", "").Replace(".", "").Replace(NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
             }
             catch
             {
@@ -373,9 +373,9 @@ namespace myvehicles.CustomViews
                 int sokmketthuc = Convert.ToInt32(dt.Rows[i]["sokm_ketthuc"].ToString());
                 // Days until the next service assume a 30-day month: e.g. service due at 15,000
                 // km, odometer 12,000 km, 500 km a month gives (15000-12000)*30/500 = 180 days.
-                // Integer division truncates, an odometer past the end km gives a negative count
-                // and so a date in the past, and a monthly average of 0 throws
-                // DivideByZeroException out of this async method.
+                // Integer division truncates, and an odometer past the end km gives a negative
+                // count and so a date in the past. A monthly average of 0 leaves the date as is.
+                if (sokmtrungbinh == 0) continue;
                 int  ngayquasokm = (sokmketthuc-soKm_) * 30 / sokmtrungbinh; ;
                 DateTime ngaybaoduong = denngay.AddDays(ngayquasokm);
                 // Only the date part of the new service date is sent, along with its year and

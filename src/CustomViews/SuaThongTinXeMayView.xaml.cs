@@ -86,6 +86,7 @@ namespace myvehicles.CustomViews
         public async Task LoadAsync(SqlInt32 id_pt)
         {
             // Load thu lai như mới bật app vào
+            abs.Children.Remove(grid_matketnoi);
             btnLuu_xemay.BackgroundColor = Color.DarkGray;
             btnLuu_xemay.IsEnabled = false;
             id_phuongtien = id_pt;
@@ -192,9 +193,8 @@ namespace myvehicles.CustomViews
         /// </summary>
         private double ConvertToDouble(string s)
         {
-            // CurrencyDecimalSeparator is used here, not NumberDecimalSeparator. Only its first
-            // character is taken.
-            char systemSeparator = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyDecimalSeparator[0];
+            // Only the first character of the culture's decimal separator is taken.
+            char systemSeparator = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
             double result = 0;
             try
             {
@@ -334,10 +334,10 @@ namespace myvehicles.CustomViews
             #region số km
             try
             {
-                // Both separators are stripped, so the "N0" text that LoadAsync writes ("1,000" or
-                // "1.000", depending on culture) parses back to 1000. A decimal typed in, such as
-                // "10.5", becomes 105.
-                soKm_ = Convert.ToInt32(txtSoKM_xemay.Text.Replace(",", "").Replace(".", ""));
+                // ',', '.' and the culture's group separator are stripped, so the "N0" text that
+                // LoadAsync writes ("1,000", "1.000" or "1 000", depending on culture) parses back
+                // to 1000. A decimal typed in, such as "10.5", becomes 105.
+                soKm_ = Convert.ToInt32(txtSoKM_xemay.Text.Replace(",", "").Replace(".", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
             }
             catch
             {
@@ -358,7 +358,7 @@ namespace myvehicles.CustomViews
             #region sokm trung binh du kien 1 thang
             try
             {
-                sokmtrungbinh = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_xemay.Text.Replace(",", "").Replace(".", ""));
+                sokmtrungbinh = Convert.ToInt32(txtSoKmTrungBinhDi1Thang_xemay.Text.Replace(",", "").Replace(".", "").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberGroupSeparator, ""));
             }
             catch
             {
@@ -464,8 +464,8 @@ namespace myvehicles.CustomViews
                 // into months of average riding and counted as 30 days each. Example: end mark
                 // 12,000, ODO 10,500, 500 km a month gives 1,500 * 30 / 500 = 90 days. Integer
                 // division drops the remainder. A past-due mark gives a negative count and a date
-                // in the past. An average of 0 throws DivideByZeroException, because nothing
-                // earlier rejects it.
+                // in the past. An average of 0 leaves the due date as it is.
+                if (sokmtrungbinh == 0) continue;
                 int ngay = ((sokm_ketthuc - soKm_) * 30) / sokmtrungbinh;
 
                 timernc = timernc.AddDays(ngay);
