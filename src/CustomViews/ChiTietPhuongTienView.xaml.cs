@@ -234,16 +234,15 @@ namespace myvehicles.CustomViews
             lbSoTruc_chieuDai_giatri.Text = dt.Rows[0]["sotruc_chieudaicoso"].ToString();
             lbKhoiLuongKeo_giatri.Text = dt.Rows[0]["khoiluongkeotheo"].ToString();
             // Date columns are parsed from their string form with the current culture and shown as
-            // dd/MM/yyyy. An empty or DBNull value turns into an empty string, which
-            // Convert.ToDateTime cannot parse, so it throws.
-            lbNgayKiemDinh_giatri.Text = Convert.ToDateTime(dt.Rows[0]["ngaykiemdinh"].ToString()).ToString("dd/MM/yyyy");
+            // dd/MM/yyyy. An empty or DBNull value leaves its label empty.
+            lbNgayKiemDinh_giatri.Text = dt.Rows[0]["ngaykiemdinh"].ToString() == "" ? "" : Convert.ToDateTime(dt.Rows[0]["ngaykiemdinh"].ToString()).ToString("dd/MM/yyyy");
             lbDonViKiemDinh_giatri.Text = dt.Rows[0]["donvikiemdinh"].ToString();
             lbSoTemKiemDinh_giatri.Text = dt.Rows[0]["sotemkiemdinh"].ToString();
-            lbHanKiemDinh_giatri.Text = Convert.ToDateTime(dt.Rows[0]["hankiemdinh"].ToString()).ToString("dd/MM/yyyy");
-            lbNgayNopPhiDuongBo_giatri.Text = Convert.ToDateTime(dt.Rows[0]["ngaynopphi"].ToString()).ToString("dd/MM/yyyy");
+            lbHanKiemDinh_giatri.Text = dt.Rows[0]["hankiemdinh"].ToString() == "" ? "" : Convert.ToDateTime(dt.Rows[0]["hankiemdinh"].ToString()).ToString("dd/MM/yyyy");
+            lbNgayNopPhiDuongBo_giatri.Text = dt.Rows[0]["ngaynopphi"].ToString() == "" ? "" : Convert.ToDateTime(dt.Rows[0]["ngaynopphi"].ToString()).ToString("dd/MM/yyyy");
             lbDonViThuPhi_giatri.Text = dt.Rows[0]["donvithuphi"].ToString();
             lbSoBienLai_giatri.Text = dt.Rows[0]["sobienlai"].ToString();
-            lbHanNopPhi_giatri.Text = Convert.ToDateTime(dt.Rows[0]["hannopphi"].ToString()).ToString("dd/MM/yyyy");
+            lbHanNopPhi_giatri.Text = dt.Rows[0]["hannopphi"].ToString() == "" ? "" : Convert.ToDateTime(dt.Rows[0]["hannopphi"].ToString()).ToString("dd/MM/yyyy");
             lbThongBaoCuaCoQuanChucNang_giatri.Text = dt.Rows[0]["thongbaocoquanchucnang"].ToString();
         }
         /// <summary>

@@ -309,8 +309,9 @@ namespace myvehicles.CustomViews
                     }
                 }
                 DataTable dt = JsonConvert.DeserializeObject<DataTable>(thininfo.name);
-                // With no inspection row, the car list starts directly with the maintenance items.
-                if (dt.Rows.Count > 0)
+                // With no inspection row, or one without an expiry date, the car list starts
+                // directly with the maintenance items.
+                if (dt.Rows.Count > 0 && dt.Rows[0]["hankiemdinh"].ToString() != "")
                 {
                     TimeSpan ngay = Convert.ToDateTime(dt.Rows[0]["hankiemdinh"].ToString()).Subtract(dtnow);
                     Color tt = Color.Green;
@@ -541,16 +542,16 @@ namespace myvehicles.CustomViews
         {
             Loading(true);
             // When the flag is true, confirming hands off to the odometer-update subscriber.
-            // Otherwise the delete request is sent and the view raises Back, whatever the result
-            // of that request.
+            // Otherwise the delete request is sent and the view raises Back once it went through;
+            // a failed delete shows the offline screen instead.
             if (isCapNhatODO)
             {
                 CapNhatODO(id_phuongtien, null);
             }
             else
             {
-                await App.ThinManager.GetDataAsync("46❖" + id_phuongtien);
-                Back(null, null);
+                if ((await App.ThinManager.GetDataAsync("46❖" + id_phuongtien)).Id != "1") Load_MatKetNoi();
+                else Back(null, null);
             }
 
             // The popup text is cleared, so the next opening must set its own message.
