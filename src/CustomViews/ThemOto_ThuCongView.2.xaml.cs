@@ -175,8 +175,8 @@ namespace myvehicles.CustomViews
         #region Xe sử dụng OBD
         /// <summary>
         /// The KiemTraOBD result controls the flow. 0 connects straight away. 1 shows a notice
-        /// first and then connects. Any other value means the device could not be identified, and
-        /// only a message is shown.
+        /// first and then connects. Any other value means the device could not be identified: a
+        /// message is shown and the spinner hidden, as it is when the phone is offline.
         /// </summary>
         protected async void layData_OBDII()
         {
@@ -198,12 +198,14 @@ namespace myvehicles.CustomViews
                 else
                 {
                     DependencyService.Get<IMessage>().ShortAlert("Có lỗi xảy ra - lỗi 1(thực hiện Tự động)! Vui lòng DisConnect và thực hiện lại! Nếu lỗi tiếp diễn vui lòng inbox Fanpage thanh toán tạm thời lỗi `không thể xác định thiết bị của bạn");
+                    txt_ContaninerView.HideLoading();
                 }
 
             }
             else
             {
                 DependencyService.Get<IMessage>().LongAlert("Điện thoại hiện tại không kết nối mạng internet - Hãy kiểm tra mạng kết nối di động - Wifi");
+                txt_ContaninerView.HideLoading();
             }
         }
         /// <summary>
@@ -233,6 +235,7 @@ namespace myvehicles.CustomViews
                     #region -----giai đoạn 2-tìm elm--------
                     ObdCommands.Do_VIN = true;
                     ObdCommands.Do_Voltage = false;
+                    ObdCommands.Do_TinhToanDoLit = false;
 
                     await obd.AddOBD_message(obd);
                     await obd.KetNoi_ObdMessage();
@@ -254,6 +257,7 @@ namespace myvehicles.CustomViews
                         ObdCommands.Do_Test = false;
                         ObdCommands.Do_Voltage = false;
                         ObdCommands.Do_VIN = false;
+                        ObdCommands.Do_TinhToanDoLit = false;
                         ObdCommands.Do_NhienLieuDo = true;
 
 
@@ -294,6 +298,7 @@ namespace myvehicles.CustomViews
                     ObdCommands.Do_Test = false;
                     ObdCommands.Do_Voltage = false;
                     ObdCommands.Do_VIN = false;
+                    ObdCommands.Do_TinhToanDoLit = false;
                     ObdCommands.Do_Online_Consumption = true;
                     ObdCommands.Do_MaF = true;
                     ObdCommands.Do_InTakeTemp = true;
@@ -441,7 +446,7 @@ namespace myvehicles.CustomViews
                 {
                     AppSettings.DU_LIEU_KHOI_TAO = 0;
                     await Task.Delay(100);
-                    AccountCurrent.TestSQLKetNoiXeAuto();
+                    await AccountCurrent.TestSQLKetNoiXeAuto();
                     await Navigation.PopAsync();
                     
                     AppSettings.DU_LIEU_KHOI_TAO = 1;
@@ -481,8 +486,8 @@ namespace myvehicles.CustomViews
                 // field, so no zero is saved as the fuel value.
                 if (iNhienLieuTieuThu > 0)
                 {
-                    txtNhieuLieuTieuThu.Text = "" + iNhienLieuTieuThu.ToString("#, 0.00", CultureInfo.InvariantCulture);
-                    txtNhieuLieuTieuThu_oto.Text = "" + iNhienLieuTieuThu.ToString("#, 0.00", CultureInfo.InvariantCulture);
+                    txtNhieuLieuTieuThu.Text = "" + iNhienLieuTieuThu.ToString("#,0.00", CultureInfo.InvariantCulture);
+                    txtNhieuLieuTieuThu_oto.Text = "" + iNhienLieuTieuThu.ToString("#,0.00", CultureInfo.InvariantCulture);
                 }
                 else
                 {
