@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Phone;
 using Xamarin.Forms;
@@ -246,6 +247,76 @@ namespace myvehicles.Tests
             Assert.Equal(new[] { "[Thông báo] " + message }, p.Output.Where(o => o.StartsWith("[")));
             Assert.Contains(kind == 1 ? "Chi tiết xe máy" : "Chi tiết ô tô", p.Show());
             Assert.Contains("\"sokm\":12000", server.Code(10, id));
+        }
+
+        // An average of 0 km a month still saves the odometer and leaves the items' due dates as they were.
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void EditForms_ZeroAverage_SavesOdo_KeepsDueDates(int kind)
+        {
+            string u = U(), id = NewVehicle(kind, "Zero" + u, "29Z-" + u, "S" + u);
+            NewItem(id, kind == 1 ? 2 : 10, 5, 10000, 18000);
+            var p = List();
+            p.Tap(p.Find("29Z-" + u));
+            Menu(p, "lbThongTinChiTiet");
+            var fields = kind == 1 ? Bike : Car;
+            p.Type(p.Find(fields[kind == 1 ? 2 : 3]), "13000");
+            p.Type(p.Find(fields[kind == 1 ? 4 : 5]), "0");
+            p.Tap(p.Find(kind == 1 ? "btnLuu_xemay" : "btnTraCuu"));
+            Assert.Contains("Zero" + u + " - 29Z-" + u + " - 13,000(km)", p.Show());
+            Assert.Contains(" | " + Date(5) + "\n18,000 | 4 ", p.Show());
+        }
+
+        // A motorbike the server does not store keeps its form and shows the no-connection panel.
+        [Fact]
+        public void AddMotorbike_SaveFails_FormStaysWithError()
+        {
+            var p = List();
+            Menu(p, "lbTaoMoiXeMay");
+            Fill(p, Bike, "29A-555.55", "Down", "1000", "2", "500");
+            server.StopServer();
+            try
+            {
+                p.Tap(p.Find("btnLuu_xemay"));
+                Assert.Contains("Thêm xe máy", p.Show());
+                Assert.Contains("THỬ LẠI", p.Show());
+            }
+            finally { server.StartServer(); }
+        }
+
+        // After a failed cancel the motorbike form's retry reloads it and takes the panel away.
+        [Fact]
+        public void EditMotorbike_RetryAfterFailedLoad_HidesPanel()
+        {
+            string u = U();
+            NewVehicle(1, "Re" + u, "29R-" + u);
+            var p = List();
+            p.Tap(p.Find("Re" + u));
+            Menu(p, "lbThongTinChiTiet");
+            server.StopServer();
+            try
+            {
+                p.Tap(p.Find("btnHuy_xemay"));
+                Assert.Contains("THỬ LẠI", p.Show());
+            }
+            finally { server.StartServer(); }
+            p.Tap(p.Find("THỬ LẠI"));
+            Assert.DoesNotContain("THỬ LẠI", p.Show());
+            Assert.Equal("Re" + u, El<Entry>(p, "txtTen_xemay").Text);
+        }
+
+        // On a phone whose culture groups thousands with a space, a car of 1000 km and more is saved.
+        [Fact]
+        public void AddCar_SpaceGroupedCulture_Saves()
+        {
+            string u = U();
+            var p = List();
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("fr-FR");
+            try { Add(p, 2, "Fr" + u, "30F-" + u, "KF-" + u, "45000", "6.5", "1500"); }
+            finally { CultureInfo.DefaultThreadCurrentCulture = null; }
+            Assert.DoesNotContain("[Thông báo] Nhập lại thông tin", p.Output);
+            Assert.Contains("Fr" + u + " | 30F-" + u, p.Show());
         }
     }
 }
