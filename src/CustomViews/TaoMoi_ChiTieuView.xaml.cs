@@ -215,7 +215,9 @@ namespace myvehicles.CustomViews
         {
             id_loaiChiTieu = 0;
             // Switching type clears the chosen category because categories differ between expense
-            // and income.
+            // and income, so Save turns off until a new pick.
+            btnTraCuu.IsEnabled = false;
+            btnTraCuu.BackgroundColor = Color.DarkGray;
             Chi_Thu = true;
             btnChi.TextColor = Color.White;
             btnChi.BackgroundColor = Color.FromHex("#3399ff");
@@ -240,6 +242,8 @@ namespace myvehicles.CustomViews
         private void btnThu_Clicked(object sender, EventArgs e)
         {
             id_loaiChiTieu = 0;
+            btnTraCuu.IsEnabled = false;
+            btnTraCuu.BackgroundColor = Color.DarkGray;
             Chi_Thu = false;
             btnThu.TextColor = Color.White;
             btnThu.BackgroundColor = Color.FromHex("#3399ff");

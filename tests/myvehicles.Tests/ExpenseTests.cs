@@ -121,9 +121,10 @@ namespace myvehicles.Tests
             PickVehicle(phone, plate);
             Assert.True(SaveEnabled(phone));
             phone.Tap(phone.Find("btnThu"));
+            Assert.False(SaveEnabled(phone));          // the category was cleared
             phone.Type(phone.Find("txtSoTien"), "1000");
             phone.Tap(phone.Find("btnTraCuu"));
-            Assert.Equal("[Thông báo] Chọn lại Chi-Thu!", phone.Output.Last());
+            Assert.DoesNotContain(phone.Output, l => l.StartsWith("[Thông báo]"));
         }
 
         [Fact]
