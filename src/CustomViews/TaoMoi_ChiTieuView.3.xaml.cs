@@ -306,7 +306,15 @@ namespace myvehicles.CustomViews
 
             // 47❖id_loaichitieu❖id_phuongtien❖money❖y❖m❖d
             // xử lý thời gian
-            await App.ThinManager.GetDataAsync("47❖" + id_loaiChiTieu + "❖" + id_phuongtien + "❖" + money + "❖" + dteThoiGian.Date.Year + "❖" + dteThoiGian.Date.Month + "❖" + dteThoiGian.Date.Day);
+            string s47 = "47❖" + id_loaiChiTieu + "❖" + id_phuongtien + "❖" + money + "❖" + dteThoiGian.Date.Year + "❖" + dteThoiGian.Date.Month + "❖" + dteThoiGian.Date.Day;
+            ThinItem o47 = await App.ThinManager.GetDataAsync(s47);
+            if (o47.Id == null)
+                o47 = await App.ThinManager.GetDataAsync(s47);
+            if (o47.Id == null)
+            {
+                Load_MatKetNoi();
+                return;
+            }
 
             if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
                 ThongBao("Thành công!", null);

@@ -128,6 +128,27 @@ namespace myvehicles.Tests
         }
 
         [Fact]
+        public void Save_WithoutConnection_ShowsRetry_NotSuccess()
+        {
+            AddVehicle(out string plate);
+            var phone = server.StartPhone();
+            OpenExpenses(phone);
+            PickVehicle(phone, plate);
+            phone.Tap(phone.Find("btnMoi_Clicked"));
+            phone.Tap(phone.Find("btnLoaiChiTieu"));
+            phone.Tap(phone.Find("Xăng"));
+            phone.Type(phone.Find("txtSoTien"), "150000");
+            server.StopServer();
+            try
+            {
+                phone.Tap(phone.Find("btnTraCuu"));
+                Assert.Contains("THỬ LẠI", phone.Show());
+            }
+            finally { server.StartServer(); }
+            Assert.DoesNotContain(phone.Output, l => l.Contains("Thành công"));
+        }
+
+        [Fact]
         public void Chi_OffersExpenseCategories_Thu_OffersIncomeCategories()
         {
             var phone = server.StartPhone();
