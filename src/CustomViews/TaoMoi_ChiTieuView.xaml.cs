@@ -234,7 +234,7 @@ namespace myvehicles.CustomViews
             else
             if (Settings.NgonNgu.Equals("TiengAnh", StringComparison.OrdinalIgnoreCase))
             {
-                lbLoaiChiTieu.Text = "Income category";
+                lbLoaiChiTieu.Text = "Expense category";
             }
 
             lbLoaiChiTieu.TextColor = Color.Gray;
