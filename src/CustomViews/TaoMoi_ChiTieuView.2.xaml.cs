@@ -618,7 +618,7 @@ namespace myvehicles.CustomViews
             gridCombobox1.IsVisible = show;
             if (show == true)
             {
-                row_gridCombobox1.Height = Calculate_size(470, 530) + Device.RuntimePlatform == Device.iOS ? 40 : 0;
+                row_gridCombobox1.Height = Calculate_size(470, 530) + (Device.RuntimePlatform == Device.iOS ? 40 : 0);
             }
             else
             {
@@ -631,7 +631,7 @@ namespace myvehicles.CustomViews
             gridCombobox2.IsVisible = show;
             if (show == true)
             {
-                row_gridCombobox2.Height = Calculate_size(470, 530) + Device.RuntimePlatform == Device.iOS ? 40 : 0;
+                row_gridCombobox2.Height = Calculate_size(470, 530) + (Device.RuntimePlatform == Device.iOS ? 40 : 0);
 
             }
             else
