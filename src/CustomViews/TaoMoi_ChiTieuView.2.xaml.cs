@@ -215,7 +215,7 @@ namespace myvehicles.CustomViews
                 row_trencung.Height = 0;
                 grid_loading.IsVisible = show;
 
-                var rc = r.Next(1, 6);
+                var rc = r.Next(1, 7);
                 imgLoading.Color = dictLoading[rc];
                 imgLoading.IsVisible = true;
                 imgLoading.IsRunning = true;
@@ -414,7 +414,7 @@ namespace myvehicles.CustomViews
             }
             // The shown car becomes the saved car, so the next LoadData_CarFromSqlite reads it
             // with _GetCAR_DEFAULT.
-            CrossSettings.Current.AddOrUpdateValue(SettingKey.key_id_myvehicles, dt.Rows[0]["id"].ToString());
+            CrossSettings.Current.AddOrUpdateValue(SettingKey.key_id_myvehicles, int.Parse(dt.Rows[0]["id"].ToString()));
             ((TaoMoi_ChiTieu)this.Parent).UpdateChiTieu("LoaiXe", lbLoaiXe.Text, int.Parse(dt.Rows[0]["loai_xe"].ToString()));
             ((TaoMoi_ChiTieu)this.Parent).UpdateChiTieu("TenXe", lbTenXe.Text, int.Parse(dt.Rows[0]["id"].ToString()));
             ((TaoMoi_ChiTieu)this.Parent).UpdateChiTieu("NhanHieu", dt.Rows[0]["ten_nhan_hieu"].ToString(), int.Parse(dt.Rows[0]["ma_hang_xe"].ToString()));
