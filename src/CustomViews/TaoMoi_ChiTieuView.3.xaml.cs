@@ -36,6 +36,7 @@ namespace myvehicles.CustomViews
             // The form always opens on "Chi"; the highlighted button is the one with white text on
             // the blue background.
             Chi_Thu = true;
+            id_loaiChiTieu = 0;
             btnChi.TextColor = Color.White;
             btnChi.BackgroundColor = Color.FromHex("#3399ff");
             btnThu.TextColor = Color.FromHex("#3399ff");

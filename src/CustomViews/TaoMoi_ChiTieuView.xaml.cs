@@ -41,7 +41,7 @@ namespace myvehicles.CustomViews
         /// </summary>
         private string ngonngu = "_vi";
         /// <summary>
-        /// 0 means no category picked; it is reset on every expense/income switch and on each
+        /// 0 means no category picked; it is reset on every load, expense/income switch and
         /// category reload, so Save stays off until a fresh pick.
         /// </summary>
         private int id_loaiChiTieu = 0;

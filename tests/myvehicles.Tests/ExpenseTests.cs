@@ -59,6 +59,12 @@ namespace myvehicles.Tests
             Assert.Contains(plate, screen);
             Assert.Contains(Row("Xăng", DateTime.Today, -150000), screen);
             Assert.Contains("Tổng tiền: " + (-150000).ToString("N0"), screen);
+
+            // The next new entry starts with no category, so picking the vehicle leaves Save off.
+            phone.Tap(phone.Find("btnMoi_Clicked"));
+            phone.Tap(phone.Find("btnChonXe"));
+            phone.Tap(phone.Screen().Last(i => i.Text != null && i.Text.Contains(plate)).Number);
+            Assert.False(SaveEnabled(phone));
         }
 
         [Fact]
