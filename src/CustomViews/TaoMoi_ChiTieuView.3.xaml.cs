@@ -36,6 +36,7 @@ namespace myvehicles.CustomViews
             // The form always opens on "Chi"; the highlighted button is the one with white text on
             // the blue background.
             Chi_Thu = true;
+            id_loaiChiTieu = 0;
             btnChi.TextColor = Color.White;
             btnChi.BackgroundColor = Color.FromHex("#3399ff");
             btnThu.TextColor = Color.FromHex("#3399ff");
@@ -306,7 +307,15 @@ namespace myvehicles.CustomViews
 
             // 47❖id_loaichitieu❖id_phuongtien❖money❖y❖m❖d
             // xử lý thời gian
-            await App.ThinManager.GetDataAsync("47❖" + id_loaiChiTieu + "❖" + id_phuongtien + "❖" + money + "❖" + dteThoiGian.Date.Year + "❖" + dteThoiGian.Date.Month + "❖" + dteThoiGian.Date.Day);
+            string s47 = "47❖" + id_loaiChiTieu + "❖" + id_phuongtien + "❖" + money + "❖" + dteThoiGian.Date.Year + "❖" + dteThoiGian.Date.Month + "❖" + dteThoiGian.Date.Day;
+            ThinItem o47 = await App.ThinManager.GetDataAsync(s47);
+            if (o47.Id == null)
+                o47 = await App.ThinManager.GetDataAsync(s47);
+            if (o47.Id == null)
+            {
+                Load_MatKetNoi();
+                return;
+            }
 
             if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
                 ThongBao("Thành công!", null);

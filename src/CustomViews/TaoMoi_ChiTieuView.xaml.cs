@@ -41,7 +41,7 @@ namespace myvehicles.CustomViews
         /// </summary>
         private string ngonngu = "_vi";
         /// <summary>
-        /// 0 means no category picked; it is reset on every expense/income switch and on each
+        /// 0 means no category picked; it is reset on every load, expense/income switch and
         /// category reload, so Save stays off until a fresh pick.
         /// </summary>
         private int id_loaiChiTieu = 0;
@@ -215,7 +215,9 @@ namespace myvehicles.CustomViews
         {
             id_loaiChiTieu = 0;
             // Switching type clears the chosen category because categories differ between expense
-            // and income.
+            // and income, so Save turns off until a new pick.
+            btnTraCuu.IsEnabled = false;
+            btnTraCuu.BackgroundColor = Color.DarkGray;
             Chi_Thu = true;
             btnChi.TextColor = Color.White;
             btnChi.BackgroundColor = Color.FromHex("#3399ff");
@@ -232,7 +234,7 @@ namespace myvehicles.CustomViews
             else
             if (Settings.NgonNgu.Equals("TiengAnh", StringComparison.OrdinalIgnoreCase))
             {
-                lbLoaiChiTieu.Text = "Income category";
+                lbLoaiChiTieu.Text = "Expense category";
             }
 
             lbLoaiChiTieu.TextColor = Color.Gray;
@@ -240,6 +242,8 @@ namespace myvehicles.CustomViews
         private void btnThu_Clicked(object sender, EventArgs e)
         {
             id_loaiChiTieu = 0;
+            btnTraCuu.IsEnabled = false;
+            btnTraCuu.BackgroundColor = Color.DarkGray;
             Chi_Thu = false;
             btnThu.TextColor = Color.White;
             btnThu.BackgroundColor = Color.FromHex("#3399ff");

@@ -59,6 +59,12 @@ namespace myvehicles.Tests
             Assert.Contains(plate, screen);
             Assert.Contains(Row("Xăng", DateTime.Today, -150000), screen);
             Assert.Contains("Tổng tiền: " + (-150000).ToString("N0"), screen);
+
+            // The next new entry starts with no category, so picking the vehicle leaves Save off.
+            phone.Tap(phone.Find("btnMoi_Clicked"));
+            phone.Tap(phone.Find("btnChonXe"));
+            phone.Tap(phone.Screen().Last(i => i.Text != null && i.Text.Contains(plate)).Number);
+            Assert.False(SaveEnabled(phone));
         }
 
         [Fact]
@@ -121,9 +127,31 @@ namespace myvehicles.Tests
             PickVehicle(phone, plate);
             Assert.True(SaveEnabled(phone));
             phone.Tap(phone.Find("btnThu"));
+            Assert.False(SaveEnabled(phone));          // the category was cleared
             phone.Type(phone.Find("txtSoTien"), "1000");
             phone.Tap(phone.Find("btnTraCuu"));
-            Assert.Equal("[Thông báo] Chọn lại Chi-Thu!", phone.Output.Last());
+            Assert.DoesNotContain(phone.Output, l => l.StartsWith("[Thông báo]"));
+        }
+
+        [Fact]
+        public void Save_WithoutConnection_ShowsRetry_NotSuccess()
+        {
+            AddVehicle(out string plate);
+            var phone = server.StartPhone();
+            OpenExpenses(phone);
+            PickVehicle(phone, plate);
+            phone.Tap(phone.Find("btnMoi_Clicked"));
+            phone.Tap(phone.Find("btnLoaiChiTieu"));
+            phone.Tap(phone.Find("Xăng"));
+            phone.Type(phone.Find("txtSoTien"), "150000");
+            server.StopServer();
+            try
+            {
+                phone.Tap(phone.Find("btnTraCuu"));
+                Assert.Contains("THỬ LẠI", phone.Show());
+            }
+            finally { server.StartServer(); }
+            Assert.DoesNotContain(phone.Output, l => l.Contains("Thành công"));
         }
 
         [Fact]
