@@ -131,7 +131,6 @@ namespace myvehicles.CustomViews
                 btnQuanHuyen.Text = "District";
                 txtTimKiem.Placeholder = "Name or phone number";
             }
-            _DanhSachGaraModel = new ObservableCollection<DanhSachGaraModel>();
             // Request 39 takes province and district ids joined by ❖; 0 in both is the unfiltered
             // case here.
             ThinItem text = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
@@ -158,6 +157,7 @@ namespace myvehicles.CustomViews
             // The payload in name is a JSON table; rows must carry id_gara, ten, ghichu, sdt1 and
             // xephang columns or the indexers throw.
             dt = JsonConvert.DeserializeObject<DataTable>(text.name);
+            _DanhSachGaraModel = new ObservableCollection<DanhSachGaraModel>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
 
@@ -259,9 +259,9 @@ namespace myvehicles.CustomViews
         {
             double fontsize = Settings.fonsize;
             fontsize = fontsize * 0.8;
-            _DanhSachGaraModel = new ObservableCollection<DanhSachGaraModel>();
-            // Runs on every keystroke, so several requests may be in flight and whichever finishes
-            // last sets the list. Text length is capped at 15 by the entry.
+            // Runs on every keystroke, so several requests may be in flight; each fills the new
+            // collection it makes after its answer, and whichever finishes last sets the list.
+            // Text length is capped at 15 by the entry.
             ThinItem text = await App.ThinManager.GetDataAsync("40❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString() + "❖" + txtTimKiem.Text.TrimEnd().TrimStart());
             if (text.Id == null)
             {
@@ -280,6 +280,7 @@ namespace myvehicles.CustomViews
             DataTable dt = null;
 
             dt = JsonConvert.DeserializeObject<DataTable>(text.name);
+            _DanhSachGaraModel = new ObservableCollection<DanhSachGaraModel>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
 

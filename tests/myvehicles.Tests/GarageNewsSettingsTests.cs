@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using Microsoft.Data.Sqlite;
 using myvehicles.StaticClasses;
 using Phone;
 using Xamarin.Forms;
@@ -82,6 +84,15 @@ namespace myvehicles.Tests
         }
 
         [Fact]
+        public void SearchTypedQuickly_ShowsTheRowsOfOneSearchOnly()
+        {
+            var phone = Open("lbDanhSachGara_menu");
+            var box = (Entry)El(phone, "txtTimKiem").Element;
+            phone.Run(_ => { box.Text = "bình thạn"; box.Text = "bình thạnh"; });
+            Assert.Equal(new[] { "1 | Gara Bình Thạnh | 0938 333 444 | 77 Xô Viết Nghệ Tĩnh, Bình Thạnh, TP. Hồ Chí Minh" }, Rows(phone, "lst"));
+        }
+
+        [Fact]
         public void J24_J25_NewsList_ThenAnItemsTitleTimeAndFullText()
         {
             var phone = Open("lbTintuc_menu");
@@ -93,6 +104,20 @@ namespace myvehicles.Tests
             Assert.Equal("Hãy kiểm tra hạn đăng kiểm và phí đường bộ của xe trước khi hết hạn.", El(phone, "lbNoiDung").Text);
             phone.Tap(phone.Find("btnBack_Clicked"));
             Assert.Equal("Tin nóng", El(phone, "lbTitle").Text);
+        }
+
+        [Fact]
+        public void NewsPostedInTheAfternoon_ShowsItsTimeIn24HourForm()
+        {
+            using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
+            {
+                db.Open();
+                var cmd = new SqliteCommand("INSERT INTO tintuc (tieude, noidung, time) VALUES ('Tin buổi chiều', 'Họp báo lúc 15:20.', $t)", db);
+                cmd.Parameters.AddWithValue("$t", "2025-06-01T15:20:00");
+                cmd.ExecuteNonQuery();
+            }
+            var phone = Open("lbTintuc_menu");
+            Assert.Contains("15:20 01/06/25 | Tin buổi chiều | Họp báo lúc 15:20.", Rows(phone, "lst"));
         }
 
         [Fact]
