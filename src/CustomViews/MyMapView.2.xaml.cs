@@ -115,7 +115,7 @@ namespace myvehicles.CustomViews
                                 id_tintuc_nguoidung = Convert.ToInt32(dataTable.Rows[l]["id_tin_nguoidung"].ToString()),
                                 loaitin = dataTable.Rows[l]["ten_loaitintuc" + ngonngu].ToString(),
                                 diadiem = noidung,
-                                thoigian = Convert.ToDateTime(dataTable.Rows[l]["date"]).ToString("hh:mm"),
+                                thoigian = Convert.ToDateTime(dataTable.Rows[l]["date"]).ToString("HH:mm"),
                                 fontsize = fonsize,
                                 fontsize2 = fonsize * 0.8
                             });

@@ -92,7 +92,7 @@ namespace myvehicles.CustomViews
                     tieude = tieude,
                     noidung = noidung,
                     anh = data_tinhtrang.Rows[i]["anh"].ToString(),
-                    ThoiGian = Convert.ToDateTime(data_tinhtrang.Rows[i]["time"].ToString()).ToString("hh:mm dd/MM/yy"),
+                    ThoiGian = Convert.ToDateTime(data_tinhtrang.Rows[i]["time"].ToString()).ToString("HH:mm dd/MM/yy"),
                     fontsize = fonsize * 0.8,
                     fontsize2 = fonsize * 0.7,
                 });

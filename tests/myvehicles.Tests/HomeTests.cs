@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
 using myvehicles.CustomViews;
 using myvehicles.StaticClasses;
 using Newtonsoft.Json.Linq;
@@ -24,7 +25,7 @@ namespace myvehicles.Tests
         static string U() => DateTime.Now.ToString("HHmmss") + (++n);
 
         // An alert another user reported (code 51), at a place near the phone's GPS (21.0285,105.8542) or far from it.
-        void Report(int type, string place, string lat = "21.03", string lon = "105.85") => server.Code(51, type, 7, lat, lon, place, "");
+        string Report(int type, string place, string lat = "21.03", string lon = "105.85") => server.Code(51, type, 7, lat, lon, place, "");
 
         static ScreenItem El(PhoneHost p, string name) => p.Screen().First(i => i.Name == name);
         static string[] Rows(PhoneHost p, string list) => p.Screen().Where(i => i.Name?.StartsWith(list + "[") == true).Select(i => i.Text).ToArray();
@@ -57,6 +58,23 @@ namespace myvehicles.Tests
                 Assert.Contains(phone.Output, l => Regex.IsMatch(l, "^Sound: (tacduong|tainangiaothong|camera|bantocdo|thoinongdocon|chuyxehong|duongngap|duongxau)_vi.mp3$"));
             }
             finally { Settings.IsDocAmThanh = sound; }
+        }
+
+        [Fact]
+        public void AnAfternoonAlert_ShowsItsTimeIn24HourForm()
+        {
+            string place = "Hàng Bài " + U(), id = Report(2, place);
+            // Dated tomorrow afternoon, so it stays in the list's window of the last three hours.
+            using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
+            {
+                db.Open();
+                var cmd = new SqliteCommand("UPDATE tin_nguoidung SET date = $d WHERE id_tin_nguoidung = $id", db);
+                cmd.Parameters.AddWithValue("$d", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd'T'15:30:00"));
+                cmd.Parameters.AddWithValue("$id", id);
+                cmd.ExecuteNonQuery();
+            }
+            var phone = server.StartPhone();
+            Assert.Contains("Tai nạn giao thông | 15:30 | " + place, Rows(phone, "lstDanhSachTin"));
         }
 
         [Fact]
