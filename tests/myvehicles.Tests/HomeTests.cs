@@ -64,17 +64,21 @@ namespace myvehicles.Tests
         public void AnAfternoonAlert_ShowsItsTimeIn24HourForm()
         {
             string place = "Hàng Bài " + U(), id = Report(2, place);
-            // Dated tomorrow afternoon, so it stays in the list's window of the last three hours.
-            using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
+            void Date(DateTime d)
             {
-                db.Open();
-                var cmd = new SqliteCommand("UPDATE tin_nguoidung SET date = $d WHERE id_tin_nguoidung = $id", db);
-                cmd.Parameters.AddWithValue("$d", DateTime.Today.AddDays(1).ToString("yyyy-MM-dd'T'15:30:00"));
-                cmd.Parameters.AddWithValue("$id", id);
-                cmd.ExecuteNonQuery();
+                using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
+                {
+                    db.Open();
+                    var cmd = new SqliteCommand("UPDATE tin_nguoidung SET date = $d WHERE id_tin_nguoidung = $id", db);
+                    cmd.Parameters.AddWithValue("$d", d.ToString("yyyy-MM-dd'T'HH:mm:ss"));
+                    cmd.Parameters.AddWithValue("$id", id);
+                    cmd.ExecuteNonQuery();
+                }
             }
-            var phone = server.StartPhone();
-            Assert.Contains("Tai nạn giao thông | 15:30 | " + place, Rows(phone, "lstDanhSachTin"));
+            // Tomorrow afternoon keeps it in the list's window of the last three hours; yesterday takes it out again.
+            Date(DateTime.Today.AddDays(1).AddHours(15.5));
+            try { Assert.Contains("Tai nạn giao thông | 15:30 | " + place, Rows(server.StartPhone(), "lstDanhSachTin")); }
+            finally { Date(DateTime.Today.AddDays(-1)); }
         }
 
         [Fact]
