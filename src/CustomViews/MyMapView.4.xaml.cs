@@ -104,8 +104,9 @@ namespace myvehicles.CustomViews
             }
             catch (Exception ex)
             {
-                Loading(false);
-
+                // Geocoding or the request failed, so nothing was sent: the lost-connection view
+                // says so and offers a retry.
+                Load_MatKetNoi();
             }
             // Runs after the success paths and after every caught exception, so the spinner is
             // cleared twice there; Loading(false) must tolerate repeat calls.
