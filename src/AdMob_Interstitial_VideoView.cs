@@ -7,7 +7,7 @@ namespace myvehicles
         public static readonly BindableProperty AdUnitIdProperty = BindableProperty.Create(
     propertyName: "AdUnitId",
     returnType: typeof(string),
-    declaringType: typeof(AdMobView),
+    declaringType: typeof(AdMob_Interstitial_VideoView),
     defaultValue: string.Empty
 );
 

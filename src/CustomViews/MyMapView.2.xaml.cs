@@ -26,15 +26,20 @@ namespace myvehicles.CustomViews
 
         /// <summary>
         /// Runs as async void, so callers cannot await it and exceptions never reach them. Every
-        /// failure ends in the catch blocks below, which only hide the loading indicator.
+        /// failure ends in the catch blocks below, which hide the loading indicator; the last one,
+        /// for any failure but a missing feature or a denied permission, also shows the
+        /// lost-connection view. A reload started while an earlier one still waits makes the
+        /// earlier one stop at its next step, so overlapping reloads never mix pins and rows.
         /// </summary>
         public async void Load_DanhSachTin()
         {
             var fonsize = Settings.fonsize;
+            int lan = ++lanTai_DanhSachTin;
             _DanhSachTinTuc_NguoiDungModel = new ObservableCollection<DanhSachTinTuc_NguoiDungModel>();
             try
             {
                 var position = await Geolocation.GetLastKnownLocationAsync();
+                if (lan != lanTai_DanhSachTin) return;
                 // Removes pins one at a time from the front until none remain, so every earlier
                 // result is gone before the new ones are added.
                 while (map.Pins.Count > 0)
@@ -67,6 +72,7 @@ namespace myvehicles.CustomViews
                             return;
                         }
                     }
+                    if (lan != lanTai_DanhSachTin) return;
                     // item.name holds the rows as JSON. The expected columns are noidung,
                     // latitude, longitude, id_loaitin, id_tin_nguoidung, date and ten_loaitintuc
                     // followed by the language suffix.
@@ -91,6 +97,7 @@ namespace myvehicles.CustomViews
                             // Each row waits for its own reverse-geocoding lookup before the next
                             // row is read, so loading time grows with the number of rows.
                             var addr = await new Geocoder().GetAddressesForPositionAsync(pos);
+                            if (lan != lanTai_DanhSachTin) return;
 
                             var address = addr.FirstOrDefault();
 
@@ -122,9 +129,9 @@ namespace myvehicles.CustomViews
                         }
                     }
 
-                    // With no rows, the list panel is taken off the layout. Otherwise it is sized
-                    // to fit every row.
-                    if (dataTable.Rows.Count == 0)
+                    // With no rows (or no table), the list panel is taken off the layout. Otherwise
+                    // it is sized to fit every row.
+                    if (dataTable == null || dataTable.Rows.Count == 0)
                     {
                         if (abs.Children.Contains(absDanhSachTin))
                         {
@@ -152,7 +159,7 @@ namespace myvehicles.CustomViews
                         }
                     }
                     lstDanhSachTin.ItemsSource = _DanhSachTinTuc_NguoiDungModel;
-                    dataTable.Dispose();
+                    dataTable?.Dispose();
                 }
             }
             catch (FeatureNotSupportedException)
@@ -167,7 +174,7 @@ namespace myvehicles.CustomViews
             }
             catch (Exception)
             {
-                Loading(false);
+                Load_MatKetNoi();
             }
         }
 
@@ -177,9 +184,8 @@ namespace myvehicles.CustomViews
         /// </summary>
         private double ConvertToDouble(string s)
         {
-            // The currency decimal separator of the current culture stands in for the decimal
-            // mark.
-            char systemSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyDecimalSeparator[0];
+            // The number decimal separator of the current culture stands in for the decimal mark.
+            char systemSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
             double result = 0;
             try
             {

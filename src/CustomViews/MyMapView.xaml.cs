@@ -59,6 +59,7 @@ namespace myvehicles.CustomViews
         int _index;
         List<int> dsTinHienThi = new List<int>();
         int vitridangdoc = 0;
+        int lanTai_DanhSachTin = 0;
         public MyMapView(double h, double w)
         {
             InitializeComponent();
