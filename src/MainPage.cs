@@ -264,6 +264,7 @@ namespace myvehicles
             if (tinTuc != null) return tinTuc;
             tinTuc = new ThongBaoCuaAdminView();
             tinTuc.Back += (s, e) => ShowHome();
+            tinTuc.ThongBao += ThongBao;
             tinTuc.SelectedItem += async (s, e) => { Show(ChiTietTin()); await chiTietTin.LoadAsync(Id(s), User); };
             return tinTuc;
         }

@@ -16,6 +16,7 @@ namespace myvehicles.CustomViews
         public event EventHandler BackRaDangNhap;
         public event EventHandler TaoMoi;
         public event EventHandler SelectedItem;
+        public event EventHandler ThongBao;
         private double w;
         private ObservableCollection<TinTucModel> TinTucModel_ { get; set; }
 
@@ -79,6 +80,20 @@ namespace myvehicles.CustomViews
             // field must deserialize to a table with id_tintuc, tieude, noidung, anh and time
             // columns, or the row loop throws.
             var api_tinhtrang = await App.ThinManager.GetDataAsync("49❖0");
+            // A null Id is a failed fetch: it is sent once more, then ThongBao shows the failure
+            // (the message text as its sender) and the list is left as it was.
+            if (api_tinhtrang.Id == null)
+            {
+                api_tinhtrang = await App.ThinManager.GetDataAsync("49❖0");
+                if (api_tinhtrang.Id == null)
+                {
+                    if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
+                        ThongBao.Invoke("Có lỗi xảy ra. Vui lòng kiểm tra kết nối mạng và thử lại!", null);
+                    else if (Settings.NgonNgu.Equals("TiengAnh", StringComparison.OrdinalIgnoreCase))
+                        ThongBao.Invoke("An error occurred. Please check your network connection and try again!", null);
+                    return;
+                }
+            }
             var data_tinhtrang = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(api_tinhtrang.name);
             TinTucModel_ = new ObservableCollection<TinTucModel>();
             for (int i = 0; i < data_tinhtrang.Rows.Count; i++)

@@ -121,6 +121,17 @@ namespace myvehicles.Tests
         }
 
         [Fact]
+        public void News_WithTheServerDown_SaysSo()
+        {
+            var phone = server.StartPhone();
+            phone.Tap(phone.Find("btn1"));
+            server.StopServer();
+            try { phone.Tap(phone.Find("lbTintuc_menu")); }
+            finally { server.StartServer(); }
+            Assert.Contains("[Thông báo] Có lỗi xảy ra. Vui lòng kiểm tra kết nối mạng và thử lại!", phone.Output);
+        }
+
+        [Fact]
         public void J26_EnglishInSettings_ThenEveryScreenOnItsNextLoad()
         {
             var was = Settings.NgonNgu;
