@@ -384,8 +384,8 @@ namespace myvehicles.CustomViews
             }
             // The odometer is sent only after every service has been rescheduled; an offline
             // failure inside the loop returns before this, leaving some services moved and the
-            // odometer unchanged.
-            await App.ThinManager.GetDataAsync("17❖" + id_phuongtien + "❖" + soKm_ );
+            // odometer unchanged. A failed odometer send shows the offline panel.
+            if ((await App.ThinManager.GetDataAsync("17❖" + id_phuongtien + "❖" + soKm_ )).Id == null) { Load_MatKetNoi(); return; }
             if (!myvehicles.StaticClasses.Settings.BoQuaQuangCao && !myvehicles.StaticClasses.Settings.IsPro)
                 DependencyService.Get<IAdInterstitial>().ShowAd();
             Loading(false);

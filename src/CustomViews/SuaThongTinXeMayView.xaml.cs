@@ -477,8 +477,8 @@ namespace myvehicles.CustomViews
             }
 
             // The ODO reading is written last, after the maintenance dates have been worked out
-            // from it.
-            await App.ThinManager.GetDataAsync("17❖" + id_phuongtien + "❖" + soKm_);
+            // from it; a failed send shows the retry panel.
+            if ((await App.ThinManager.GetDataAsync("17❖" + id_phuongtien + "❖" + soKm_)).Id == null) { Load_MatKetNoi(); return; }
 
 
             Loading(false);
