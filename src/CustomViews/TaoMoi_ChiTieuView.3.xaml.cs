@@ -92,7 +92,7 @@ namespace myvehicles.CustomViews
                 lbTitle_combobox1.Text = "Choose a vehicles";
                 lbTitle_combobox2.Text = "Income category";
                 lbTitle.Text = "Create income";
-                lbLoaiChiTieu.Text = "Income category";
+                lbLoaiChiTieu.Text = "Expense category";
                 btnChi.Text = "Pay";
                 btnThu.Text = "Get";
                 ngonngu = "_en";
