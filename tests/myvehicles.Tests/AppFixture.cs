@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Phone;
 using Xunit;
@@ -39,7 +40,7 @@ namespace myvehicles.Tests
             var dll = Path.Combine(AppContext.BaseDirectory.Replace("tests/myvehicles.Tests", "stubs/Server").Replace("tests\\myvehicles.Tests", "stubs\\Server"), "Server.dll");
             var start = new ProcessStartInfo("dotnet", "\"" + dll + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             start.Environment["MYVEHICLES_URLS"] = Api;
-            start.Environment["MYVEHICLES_DB"] = Path.Combine(Folder, "myvehicles.db");
+            start.Environment["MYVEHICLES_DB"] = Db;
             server = Process.Start(start);
             server.OutputDataReceived += (s, e) => { };
             server.ErrorDataReceived += (s, e) => { };
@@ -59,6 +60,20 @@ namespace myvehicles.Tests
             if (server == null || server.HasExited) return;
             server.Kill(true);
             server.WaitForExit();
+        }
+
+        static string Db => Path.Combine(Folder, "myvehicles.db");
+
+        /// <summary>Test setup that no code can do: one SQL statement on the backend's database, its values as $0, $1 ….</summary>
+        public void Sql(string sql, params object[] values)
+        {
+            using (var db = new SqliteConnection("Data Source=" + Db))
+            {
+                db.Open();
+                var cmd = new SqliteCommand(sql, db);
+                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("$" + i, values[i]);
+                cmd.ExecuteNonQuery();
+            }
         }
 
         public PhoneHost StartPhone() => PhoneHost.Start(Api);

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using myvehicles.StaticClasses;
 using Phone;
 using Xamarin.Forms;
@@ -109,13 +107,7 @@ namespace myvehicles.Tests
         [Fact]
         public void NewsPostedInTheAfternoon_ShowsItsTimeIn24HourForm()
         {
-            using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
-            {
-                db.Open();
-                var cmd = new SqliteCommand("INSERT INTO tintuc (tieude, noidung, time) VALUES ('Tin buổi chiều', 'Họp báo lúc 15:20.', $t)", db);
-                cmd.Parameters.AddWithValue("$t", "2025-06-01T15:20:00");
-                cmd.ExecuteNonQuery();
-            }
+            server.Sql("INSERT INTO tintuc (tieude, noidung, time) VALUES ('Tin buổi chiều', 'Họp báo lúc 15:20.', $0)", "2025-06-01T15:20:00");
             var phone = Open("lbTintuc_menu");
             Assert.Contains("15:20 01/06/25 | Tin buổi chiều | Họp báo lúc 15:20.", Rows(phone, "lst"));
         }

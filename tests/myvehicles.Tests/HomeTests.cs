@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using Microsoft.Data.Sqlite;
 using myvehicles.CustomViews;
 using myvehicles.StaticClasses;
 using Newtonsoft.Json.Linq;
@@ -64,17 +63,7 @@ namespace myvehicles.Tests
         public void AnAfternoonAlert_ShowsItsTimeIn24HourForm()
         {
             string place = "Hàng Bài " + U(), id = Report(2, place);
-            void Date(DateTime d)
-            {
-                using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
-                {
-                    db.Open();
-                    var cmd = new SqliteCommand("UPDATE tin_nguoidung SET date = $d WHERE id_tin_nguoidung = $id", db);
-                    cmd.Parameters.AddWithValue("$d", d.ToString("yyyy-MM-dd'T'HH:mm:ss"));
-                    cmd.Parameters.AddWithValue("$id", id);
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            void Date(DateTime d) => server.Sql("UPDATE tin_nguoidung SET date = $0 WHERE id_tin_nguoidung = $1", d.ToString("yyyy-MM-dd'T'HH:mm:ss"), id);
             // Tomorrow afternoon keeps it in the list's window of the last three hours; yesterday takes it out again.
             Date(DateTime.Today.AddDays(1).AddHours(15.5));
             try { Assert.Contains("Tai nạn giao thông | 15:30 | " + place, Rows(server.StartPhone(), "lstDanhSachTin")); }

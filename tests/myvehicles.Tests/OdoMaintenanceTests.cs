@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Phone;
 using Xunit;
@@ -26,14 +24,7 @@ namespace myvehicles.Tests
             string plate = "ODO-" + Guid.NewGuid().ToString("N").Substring(0, 6);
             string id = server.Code(31, km, avg, 0, StaticClasses.Settings.id_user_myvehicles, "Xe " + plate, plate, "", 1);
             if (daysOld > 0)
-                using (var db = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(Environment.GetEnvironmentVariable("MYVEHICLES_SETTINGS")), "myvehicles.db")))
-                {
-                    db.Open();
-                    var cmd = new SqliteCommand("UPDATE sokm SET date = $d WHERE id_phuongtien = $id", db);
-                    cmd.Parameters.AddWithValue("$d", DateTime.Now.AddDays(-daysOld).AddHours(-1).ToString("yyyy-MM-dd'T'HH:mm:ss"));
-                    cmd.Parameters.AddWithValue("$id", id);
-                    cmd.ExecuteNonQuery();
-                }
+                server.Sql("UPDATE sokm SET date = $0 WHERE id_phuongtien = $1", DateTime.Now.AddDays(-daysOld).AddHours(-1).ToString("yyyy-MM-dd'T'HH:mm:ss"), id);
             return (plate, id);
         }
         // An oil change (type 1, every 1,500 km) done 30 days ago, due in 15 days (code 25); its id.
