@@ -74,9 +74,7 @@ namespace myvehicles
          
         private void ThongBao_BenNgoai(string tieude, string noidung)
         {
-            string title = tieude;
-            string message = noidung;
-            notificationManager.ScheduleNotification(title, message);
+            notificationManager.ScheduleNotification(tieude, noidung);
         }
     }
 }
