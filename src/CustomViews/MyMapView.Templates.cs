@@ -4,7 +4,7 @@ namespace myvehicles.CustomViews
 {
 	public partial class MyMapView : global::Xamarin.Forms.ContentView
 	{
-		private sealed partial class dm
+		private sealed partial class ComboboxTemplate
 		{
 			internal object LoadDataTemplate()
 			{
