@@ -406,17 +406,17 @@ namespace myvehicles.CustomViews
                 }
             }
             DataTable _dt = JsonConvert.DeserializeObject<DataTable>(item.name);
-            // e chooses the column suffix. A language other than TiengViet or TiengAnh leaves e
-            // empty, and the lookup then uses the column "ten_loaitintuc_".
-            string e = "";
+            // hauto chooses the column suffix. A language other than TiengViet or TiengAnh leaves
+            // hauto empty, and the lookup then uses the column "ten_loaitintuc_".
+            string hauto = "";
             if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
             {
-                e = "vi";
+                hauto = "vi";
                 lbTitle_combobox.Text = "Chọn loại tin tức";
             }
             else if (Settings.NgonNgu.Equals("TiengAnh", StringComparison.OrdinalIgnoreCase))
             {
-                e = "en";
+                hauto = "en";
                 lbTitle_combobox.Text = "Choose a news type";
             }
             model = new ObservableCollection<MyComboBoxViewModel>();
@@ -425,7 +425,7 @@ namespace myvehicles.CustomViews
                 model.Add(new MyComboBoxViewModel
                 {
                     id_noiDung = Convert.ToInt32(_dt.Rows[i]["id_loaitintuc"].ToString()),
-                    noiDung = _dt.Rows[i]["ten_loaitintuc_" + e].ToString()
+                    noiDung = _dt.Rows[i]["ten_loaitintuc_" + hauto].ToString()
                 });
             }
             lst_combobox.ItemsSource = model;
