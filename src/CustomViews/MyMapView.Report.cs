@@ -13,7 +13,7 @@ namespace myvehicles.CustomViews
     public partial class MyMapView : ContentView
     {
         /// <summary>
-        /// Handles the report button: needs a picked category, then sends one report for the last
+        /// Runs when a category is tapped: needs a picked category, then sends one report for the last
         /// known location, trying the send at most twice before showing the lost-connection screen.
         /// </summary>
         private async void ThemTinTuc()
