@@ -74,8 +74,7 @@ namespace myvehicles.CustomViews
                 admob_banner.IsVisible = false;
             }
 
-            string d = (await App.ThinManager.GetDataAsync("33❖" + id_tintuc)).name;
-            DataTable dt = JsonConvert.DeserializeObject<DataTable>(d);
+            DataTable dt = JsonConvert.DeserializeObject<DataTable>((await App.ThinManager.GetDataAsync("33❖" + id_tintuc)).name);
             if (dt != null && dt.Rows.Count > 0)
             {
                 // The stored time string is parsed with the current culture, then shown as 24-hour
