@@ -38,14 +38,14 @@ namespace myvehicles.CustomViews
             this.h = h;
             this.w = w;
             double fontsize = Settings.fonsize;
-            txtTimKiem.FontSize = Convert.ToDouble(fontsize);
-            lbDiaChi.FontSize = Convert.ToDouble(fontsize);
-            btnTinhThanh.FontSize = Convert.ToDouble(fontsize);
-            btnQuanHuyen.FontSize = Convert.ToDouble(fontsize);
+            txtTimKiem.FontSize = fontsize;
+            lbDiaChi.FontSize = fontsize;
+            btnTinhThanh.FontSize = fontsize;
+            btnQuanHuyen.FontSize = fontsize;
             // Province and district columns scale with the font size, e.g. a font size of 15 gives
             // 120-wide columns.
-            cot_tinhthanh.Width = Convert.ToDouble(fontsize * 8);
-            cot_quanhuyen.Width = Convert.ToDouble(fontsize * 8);
+            cot_tinhthanh.Width = fontsize * 8;
+            cot_quanhuyen.Width = fontsize * 8;
             row_trencung.Height = 10;
             if (Device.Idiom == TargetIdiom.Tablet)
             {
