@@ -133,10 +133,10 @@ namespace myvehicles.CustomViews
             }
             // Request 39 takes province and district ids joined by ❖; 0 in both is the unfiltered
             // case here.
-            ThinItem text = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
+            ThinItem item = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
             // A null Id is treated as a failed fetch. The request is sent once more before the
             // offline overlay is shown.
-            if (text.Id == null)
+            if (item.Id == null)
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
@@ -144,8 +144,8 @@ namespace myvehicles.CustomViews
                     // discarded.
                     _ = Connectivity.NetworkAccess;
                 }
-                text = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
-                if (text.Id == null)
+                item = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
+                if (item.Id == null)
                 {
                     Load_MatKetNoi();
                     return;
@@ -156,7 +156,7 @@ namespace myvehicles.CustomViews
 
             // The payload in name is a JSON table; rows must carry id_gara, ten, ghichu, sdt1 and
             // xephang columns or the indexers throw.
-            dt = JsonConvert.DeserializeObject<DataTable>(text.name);
+            dt = JsonConvert.DeserializeObject<DataTable>(item.name);
             _DanhSachGaraModel = new ObservableCollection<DanhSachGaraModel>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
@@ -262,15 +262,15 @@ namespace myvehicles.CustomViews
             // Runs on every keystroke, so several requests may be in flight; each fills the new
             // collection it makes after its answer, and whichever finishes last sets the list.
             // Text length is capped at 15 by the entry.
-            ThinItem text = await App.ThinManager.GetDataAsync("40❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString() + "❖" + txtTimKiem.Text.TrimEnd().TrimStart());
-            if (text.Id == null)
+            ThinItem item = await App.ThinManager.GetDataAsync("40❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString() + "❖" + txtTimKiem.Text.TrimEnd().TrimStart());
+            if (item.Id == null)
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
                     _ = Connectivity.NetworkAccess;
                 }
-                text = await App.ThinManager.GetDataAsync("40❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString() + "❖" + txtTimKiem.Text.TrimEnd().TrimStart());
-                if (text.Id == null)
+                item = await App.ThinManager.GetDataAsync("40❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString() + "❖" + txtTimKiem.Text.TrimEnd().TrimStart());
+                if (item.Id == null)
                 {
                     Load_MatKetNoi();
                     return;
@@ -279,7 +279,7 @@ namespace myvehicles.CustomViews
 
             DataTable dt = null;
 
-            dt = JsonConvert.DeserializeObject<DataTable>(text.name);
+            dt = JsonConvert.DeserializeObject<DataTable>(item.name);
             _DanhSachGaraModel = new ObservableCollection<DanhSachGaraModel>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
@@ -332,22 +332,22 @@ namespace myvehicles.CustomViews
         {
             double fontsize = Settings.fonsize;
             fontsize = fontsize * 0.8;
-            ThinItem text = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
-            if (text.Id == null)
+            ThinItem item = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
+            if (item.Id == null)
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
                     _ = Connectivity.NetworkAccess;
                 }
-                text = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
-                if (text.Id == null)
+                item = await App.ThinManager.GetDataAsync("39❖" + id_tinhthanh.ToString() + "❖" + id_quanhuyen.ToString());
+                if (item.Id == null)
                 {
                     Load_MatKetNoi();
                     return;
                 }
             }
             DataTable dt = null;
-            dt = JsonConvert.DeserializeObject<DataTable>(text.name);
+            dt = JsonConvert.DeserializeObject<DataTable>(item.name);
             _DanhSachGaraModel = new ObservableCollection<DanhSachGaraModel>();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
@@ -375,15 +375,15 @@ namespace myvehicles.CustomViews
             if (chon_tinhthanh_quanhuyen)
             {
                 // 41❖0 is sent as fixed text; it does not depend on the current selection.
-                ThinItem text = await App.ThinManager.GetDataAsync("41❖0");
-                if (text.Id == null)
+                ThinItem item = await App.ThinManager.GetDataAsync("41❖0");
+                if (item.Id == null)
                 {
                     if (Device.RuntimePlatform == "iOS")
                     {
                         _ = Connectivity.NetworkAccess;
                     }
-                    text = await App.ThinManager.GetDataAsync("41❖0");
-                    if (text.Id == null)
+                    item = await App.ThinManager.GetDataAsync("41❖0");
+                    if (item.Id == null)
                     {
                         Load_MatKetNoi();
                         return;
@@ -392,7 +392,7 @@ namespace myvehicles.CustomViews
 
                 DataTable dt = null;
 
-                dt = JsonConvert.DeserializeObject<DataTable>(text.name);
+                dt = JsonConvert.DeserializeObject<DataTable>(item.name);
                 model = new ObservableCollection<MyComboBoxViewModel>();
                 lst_combobox.ItemsSource = null;
                 foreach (DataRow row in dt.Rows)
@@ -408,15 +408,15 @@ namespace myvehicles.CustomViews
             }
             else
             {
-                ThinItem text = await App.ThinManager.GetDataAsync("42❖" + id_tinhthanh.ToString());
-                if (text.Id == null)
+                ThinItem item = await App.ThinManager.GetDataAsync("42❖" + id_tinhthanh.ToString());
+                if (item.Id == null)
                 {
                     if (Device.RuntimePlatform == "iOS")
                     {
                         _ = Connectivity.NetworkAccess;
                     }
-                    text = await App.ThinManager.GetDataAsync("42❖" + id_tinhthanh.ToString());
-                    if (text.Id == null)
+                    item = await App.ThinManager.GetDataAsync("42❖" + id_tinhthanh.ToString());
+                    if (item.Id == null)
                     {
                         Load_MatKetNoi();
                         return;
@@ -425,7 +425,7 @@ namespace myvehicles.CustomViews
 
                 DataTable dt = null;
 
-                dt = JsonConvert.DeserializeObject<DataTable>(text.name);
+                dt = JsonConvert.DeserializeObject<DataTable>(item.name);
                 ObservableCollection<MyComboBoxViewModel> model_quanhuyen = new ObservableCollection<MyComboBoxViewModel>();
                 lst_combobox.ItemsSource = null;
                 foreach (DataRow row in dt.Rows)
