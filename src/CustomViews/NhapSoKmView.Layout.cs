@@ -25,8 +25,8 @@ namespace myvehicles.CustomViews
         ListView lst_combobox;
         ActivityIndicator imgLoading;
 
-        // Dòng của danh sách chọn xe: dùng mẫu LoadDataTemplate() của NhapSoKmView.5
-        private sealed class dw
+        // Dòng của danh sách chọn xe: dùng mẫu LoadDataTemplate() của NhapSoKmView.Templates.cs
+        private sealed class ComboboxTemplateLoader
         {
             internal NhapSoKmView root;
             internal object[] parentValues;
@@ -394,7 +394,7 @@ namespace myvehicles.CustomViews
             lst_combobox.SelectionMode = ListViewSelectionMode.None;
             lst_combobox.ItemTapped += Lst_combobox_ItemTapped;
             lst_combobox.RowHeight = 50;
-            var comboboxTemplateLoader = new dw { root = this };
+            var comboboxTemplateLoader = new ComboboxTemplateLoader { root = this };
             var comboboxTemplate = new DataTemplate(comboboxTemplateLoader.LoadDataTemplate);
             comboboxTemplateLoader.parentValues = new object[] { comboboxTemplate, lst_combobox, gridCombobox, abs, this };
             lst_combobox.ItemTemplate = comboboxTemplate;
