@@ -45,10 +45,10 @@ namespace myvehicles.CustomViews
             // The popups, the combobox and the lost-connection layer are detached at start and
             // added back to abs only when they are needed.
             this.InitializeComponent();
-            ((AbsoluteLayout)abs).Children.Remove((View)gridCombobox);
-            ((AbsoluteLayout)abs).Children.Remove((View)absPopup);
-            ((AbsoluteLayout)abs).Children.Remove((View)absPopup_thongbao);
-            ((AbsoluteLayout)abs).Children.Remove((View)grid_matketnoi);
+            abs.Children.Remove(gridCombobox);
+            abs.Children.Remove(absPopup);
+            abs.Children.Remove(absPopup_thongbao);
+            abs.Children.Remove(grid_matketnoi);
             this.h = h;
             this.w = w;
             double f = Settings.fonsize;
@@ -173,9 +173,9 @@ namespace myvehicles.CustomViews
             Loading(false);
             // The Contains check keeps the lost-connection layer from being added twice when the
             // connection fails repeatedly.
-            if (!((AbsoluteLayout)abs).Children.Contains(grid_matketnoi))
+            if (!abs.Children.Contains(grid_matketnoi))
             {
-                ((AbsoluteLayout)abs).Children.Add(grid_matketnoi);
+                abs.Children.Add(grid_matketnoi);
             }
             // Raising the layer keeps it above the loading layer and the popups.
             abs.RaiseChild(grid_matketnoi);
@@ -265,7 +265,7 @@ namespace myvehicles.CustomViews
                             lbPopup_thongbao.Text = "The number of kilometers you are entering is smaller than the number of kilometers previously entered";
                         }
 
-                        ((AbsoluteLayout)abs).Children.Add(absPopup_thongbao);
+                        abs.Children.Add(absPopup_thongbao);
                         return;
                     }
                     #endregion
@@ -384,7 +384,7 @@ namespace myvehicles.CustomViews
                                 lbPopup.Text = "Would you like to update your average number of km/one month as:";
                                 txtSokmTB_popup.Text = sokm_tb.ToString("N0") + "(km)";
                             }
-                            ((AbsoluteLayout)abs).Children.Add(absPopup);
+                            abs.Children.Add(absPopup);
                             absPopup.IsVisible = true;
                             isThayDoiSokmTB_popup = true;
 
@@ -444,7 +444,7 @@ namespace myvehicles.CustomViews
                     {
                         lbPopup_thongbao.Text = "Invalid KM";
                     }
-                    ((AbsoluteLayout)abs).Children.Add(absPopup_thongbao);
+                    abs.Children.Add(absPopup_thongbao);
                     return;
                 }
             }
@@ -459,7 +459,7 @@ namespace myvehicles.CustomViews
                 {
                     lbPopup_thongbao.Text = "Invalid kilometers";
                 }
-                ((AbsoluteLayout)abs).Children.Add(absPopup_thongbao);
+                abs.Children.Add(absPopup_thongbao);
                 return;
             }
             // This is reached only when the flow above did not return early, and it hides the
@@ -616,7 +616,7 @@ namespace myvehicles.CustomViews
         private void btnDongY_popup_thongbao_Clicked(object sender, EventArgs e)
         {
             lbPopup_thongbao.Text = "";
-            ((AbsoluteLayout)abs).Children.Remove(absPopup_thongbao);
+            abs.Children.Remove(absPopup_thongbao);
         }
         private void txtSokmTB_popup_TextChanged(object sender, TextChangedEventArgs e)
         {
