@@ -96,8 +96,8 @@ namespace myvehicles.CustomViews
                     // toward zero; a _sokmtb of 0 leaves the date as it is.
                     if (_sokmtb != 0)
                     {
-                        int somephut = 30 * (newodo - _know) / _sokmtb;
-                        dteThoiGianSau.Date = today.AddDays(somephut);
+                        int songay = 30 * (newodo - _know) / _sokmtb;
+                        dteThoiGianSau.Date = today.AddDays(songay);
                     }
                 }
             }
@@ -109,8 +109,8 @@ namespace myvehicles.CustomViews
                 // unfocus. State 2 computes it only the first time imgBanTay2 is shown.
                 if (_sokmtb != 0)
                 {
-                    int somephut = 30 * (newodo - _know) / _sokmtb;
-                    dteThoiGianSau.Date = today.AddDays(somephut);
+                    int songay = 30 * (newodo - _know) / _sokmtb;
+                    dteThoiGianSau.Date = today.AddDays(songay);
                 }
             }
         }
@@ -164,17 +164,16 @@ namespace myvehicles.CustomViews
                     DataTable dt = JsonConvert.DeserializeObject<DataTable>(item.name);
                     DateTime today = DateTime.Now;
                     int sokm_kyhan = Convert.ToInt32(dt.Rows[0]["sokm_kyhan"].ToString());
-                    // This holds the next due odometer, not the old one: previous reading plus
-                    // interval. For example, 12000 + 5000 = 17000, shown as "17,000" in the
-                    // current culture's N0 format.
-                    int oldodo = Convert.ToInt32(txtSoKmTruoc.Text.Replace(",", "").Replace(".", "")) + sokm_kyhan;
-                    txtSoKmSau.Text = oldodo.ToString("N0");
+                    // The next due odometer is the previous reading plus the interval. For example,
+                    // 12000 + 5000 = 17000, shown as "17,000" in the current culture's N0 format.
+                    int newodo = Convert.ToInt32(txtSoKmTruoc.Text.Replace(",", "").Replace(".", "")) + sokm_kyhan;
+                    txtSoKmSau.Text = newodo.ToString("N0");
                     // With 17000, _know 12000 and _sokmtb 1000, this gives 30 * 5000 / 1000 = 150
                     // days from today; a _sokmtb of 0 leaves the date as it is.
                     if (_sokmtb != 0)
                     {
-                        int somephut = 30 * (oldodo - _know) / _sokmtb;
-                        dteThoiGianSau.Date = today.AddDays(somephut);
+                        int songay = 30 * (newodo - _know) / _sokmtb;
+                        dteThoiGianSau.Date = today.AddDays(songay);
                     }
                     dt.Dispose();
                 }
@@ -204,8 +203,8 @@ namespace myvehicles.CustomViews
                 // are.
                 if (_sokmtb != 0)
                 {
-                    int somephut1 = ((oldodo - _know) * 30) / _sokmtb;
-                    dteThoiGianTruoc.Date = today.AddDays(somephut1);
+                    int songay = ((oldodo - _know) * 30) / _sokmtb;
+                    dteThoiGianTruoc.Date = today.AddDays(songay);
                     // The next date uses previous reading + interval - _know. For example, (12000 +
                     // 5000 - 12000) * 30 / 1000 = 150 days.
                     dteThoiGianSau.Date = today.AddDays(((oldodo + sokm_kyhan - _know) * 30) / _sokmtb);
@@ -482,8 +481,8 @@ namespace myvehicles.CustomViews
                 int newodo_ = _know + sokm_kyhan_;
                 if (_sokmtb != 0)
                 {
-                    int somphut = (30 * (newodo_ - _know)) / _sokmtb;
-                    dteThoiGianDuKien_popup.Date = today.AddDays(somphut);
+                    int songay = (30 * (newodo_ - _know)) / _sokmtb;
+                    dteThoiGianDuKien_popup.Date = today.AddDays(songay);
                 }
                 txtSoODODuKien_popup.Text = newodo_.ToString("N0");
                 // The popup is added without a Contains check, unlike the message popup.

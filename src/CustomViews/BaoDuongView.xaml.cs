@@ -279,8 +279,8 @@ namespace myvehicles.CustomViews
                 // the next date as it is.
                 if (_sokmtb != 0)
                 {
-                    int a = (sokmtiep - _know) * 30 / _sokmtb;
-                    dteThoiGianSau.Date = d_hientai.AddDays(a);
+                    int songay = (sokmtiep - _know) * 30 / _sokmtb;
+                    dteThoiGianSau.Date = d_hientai.AddDays(songay);
                 }
                 dt.Dispose();
             }    
