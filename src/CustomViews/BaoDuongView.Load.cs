@@ -123,7 +123,7 @@ namespace myvehicles.CustomViews
 			// is read before the retry, but its value is not used.
 			if (thinitem.Id == null)
 			{
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
 		        {
 			        var networkAccess = Connectivity.NetworkAccess;
 		        }
@@ -156,7 +156,7 @@ namespace myvehicles.CustomViews
 			thinitem = await App.ThinManager.GetDataAsync("10❖" + id_phuongtien);
 			if (thinitem.Id == null)
 			{
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
 		        {
 			        var networkAccess = Connectivity.NetworkAccess;
 		        }
@@ -195,7 +195,7 @@ namespace myvehicles.CustomViews
                 thinitem = await App.ThinManager.GetDataAsync("13❖" + dt.Rows[0]["bienso"].ToString() + "❖" + dt.Rows[0]["sotemkiemdinh"].ToString());
 		        if(thinitem.Id == null)
 		        {
-                    if(Device.RuntimePlatform == "iOS")
+                    if(Device.RuntimePlatform == Device.iOS)
 		            {
 			            var networkAccess = Connectivity.NetworkAccess;
 		            }
@@ -285,7 +285,7 @@ namespace myvehicles.CustomViews
 			thinitem = await App.ThinManager.GetDataAsync("14❖" + id_baoDuong);
 			if (thinitem.Id == null)
 			{
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
 		        {
 			        var networkAccess = Connectivity.NetworkAccess;
 		        }
@@ -327,7 +327,7 @@ namespace myvehicles.CustomViews
 				thinitem = await App.ThinManager.GetDataAsync("15❖" + dt_baoduong.Rows[0]["id_loaibaoduong"].ToString());
 				if (thinitem.Id == null)
 				{
-                    if(Device.RuntimePlatform == "iOS")
+                    if(Device.RuntimePlatform == Device.iOS)
 		            {
 			            var networkAccess = Connectivity.NetworkAccess;
 		            }
@@ -381,7 +381,7 @@ namespace myvehicles.CustomViews
             ThinItem thinitem = await App.ThinManager.GetDataAsync("26❖" + 1);
             if(thinitem.Id == null)
             {
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
                 {
                     var networkAccess = Connectivity.NetworkAccess;
                 }

@@ -68,7 +68,7 @@ namespace myvehicles.CustomViews
             row_trencung.Height = 10;
             if (Device.Idiom == TargetIdiom.Phone)
             {
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     if (StaticClasses.Settings.h_myvehicles >= 812)
                     {
@@ -85,7 +85,7 @@ namespace myvehicles.CustomViews
             }
             else
             {
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                     row_gridCombobox.Height = 20;
                 else
                 {
