@@ -243,8 +243,8 @@ namespace myvehicles.CustomViews
 
                         // A new entry spans the current calendar month, from the 1st to the last
                         // day; DaysInMonth handles 28, 29, 30 or 31 days.
-                        dteThoiGianTruoc.Date = new DateTime(Convert.ToInt32(timenow.Year), Convert.ToInt32(timenow.Month), 1);
-                        dteThoiGianSau.Date = new DateTime(Convert.ToInt32(timenow.Year), Convert.ToInt32(timenow.Month), DateTime.DaysInMonth(Convert.ToInt32(timenow.Year), Convert.ToInt32(timenow.Month)));
+                        dteThoiGianTruoc.Date = new DateTime(timenow.Year, timenow.Month, 1);
+                        dteThoiGianSau.Date = new DateTime(timenow.Year, timenow.Month, DateTime.DaysInMonth(timenow.Year, timenow.Month));
                         if (Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase))
                         {
                             lbTitle.Text = "Tạo mới bảo trì, bảo dưỡng";

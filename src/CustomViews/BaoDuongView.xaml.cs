@@ -261,9 +261,8 @@ namespace myvehicles.CustomViews
                 DataTable dt = JsonConvert.DeserializeObject<DataTable>(item.name);
                 int t1, sk;
                 DateTime d_hientai = DateTime.Now;
-                string tt = dt.Rows[0]["sokm_kyhan"].ToString();
-                sk = Convert.ToInt32(tt);
-                t1 = System.Convert.ToInt32(d_hientai.Subtract(dteThoiGianTruoc.Date).Days);
+                sk = Convert.ToInt32(dt.Rows[0]["sokm_kyhan"].ToString());
+                t1 = d_hientai.Subtract(dteThoiGianTruoc.Date).Days;
                 // Estimates the odometer at the previous date by walking back from the current
                 // reading at the monthly average spread over 30 days; e.g. _know 20,000, _sokmtb
                 // 900 and 60 days ago gives 20,000 - 60*900/30 = 18,200. Integer maths, so t1 *
