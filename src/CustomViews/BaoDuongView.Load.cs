@@ -22,7 +22,7 @@ namespace myvehicles.CustomViews
 		/// maintenance id of 0 means a new record. Each data request is tried twice, and if the
 		/// second try also returns no Id the lost-connection view is shown and loading stops.
 		/// </summary>
-		async Task ViewLoad(SqlInt32 id, string str)
+		async Task ViewLoad(SqlInt32 id_user, string str)
 		{
             // Overlays left over from an earlier load are taken off the layout first, so a reload
             // always starts without popups, the combobox or the lost-connection grid on top.
@@ -34,7 +34,7 @@ namespace myvehicles.CustomViews
             imgBanTay.IsVisible = false;
 			imgBanTay2.IsVisible = false;
 
-            id_user = id;
+            this.id_user = id_user;
 			// isLoaded stays false until the fields have been filled, and it is set back to true
 			// only on the paths that finish loading; any early return leaves it false.
 			isLoaded = false;
