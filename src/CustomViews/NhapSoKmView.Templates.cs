@@ -49,9 +49,9 @@ namespace myvehicles.CustomViews
 			   lableTitle.SetValue(Label.FormattedTextProperty, formattedString);
 			   row.Children.Add(lableTitle);
 			   //Đường kẻ
-			   Label arrow = new Label { BackgroundColor = new Color(237.0f / 255.0f, 237.0f / 255.0f, 237.0f / 255.0f, 1.0f) };
-			   arrow.SetValue(Grid.RowProperty, 1);
-			   row.Children.Add(arrow);
+			   Label duongke = new Label { BackgroundColor = new Color(237.0f / 255.0f, 237.0f / 255.0f, 237.0f / 255.0f, 1.0f) };
+			   duongke.SetValue(Grid.RowProperty, 1);
+			   row.Children.Add(duongke);
 			   //Đưa ra ngoài
 			   return new ViewCell { View = row };
 		   }
