@@ -168,8 +168,8 @@ namespace myvehicles.CustomViews
 
         }
         /// <summary>
-        /// Only the base behaviour: ControlData here turned the loading overlay on and collapsed
-        /// the top and bottom rows (the create, finish and update buttons) whenever the view was shown.
+        /// Only the base behaviour. ControlData is not called here: it turns the loading overlay on
+        /// and collapses the top and bottom rows (the create, finish and update buttons).
         /// </summary>
         protected override void OnParentSet()
         {
