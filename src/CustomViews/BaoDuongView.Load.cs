@@ -22,7 +22,7 @@ namespace myvehicles.CustomViews
 		/// maintenance id of 0 means a new record. Each data request is tried twice, and if the
 		/// second try also returns no Id the lost-connection view is shown and loading stops.
 		/// </summary>
-		async Task ViewLoad(SqlInt32 id, string str)
+		async Task ViewLoad(SqlInt32 id_user, string str)
 		{
             // Overlays left over from an earlier load are taken off the layout first, so a reload
             // always starts without popups, the combobox or the lost-connection grid on top.
@@ -34,7 +34,7 @@ namespace myvehicles.CustomViews
             imgBanTay.IsVisible = false;
 			imgBanTay2.IsVisible = false;
 
-            id_user = id;
+            this.id_user = id_user;
 			// isLoaded stays false until the fields have been filled, and it is set back to true
 			// only on the paths that finish loading; any early return leaves it false.
 			isLoaded = false;
@@ -123,7 +123,7 @@ namespace myvehicles.CustomViews
 			// is read before the retry, but its value is not used.
 			if (thinitem.Id == null)
 			{
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
 		        {
 			        var networkAccess = Connectivity.NetworkAccess;
 		        }
@@ -156,7 +156,7 @@ namespace myvehicles.CustomViews
 			thinitem = await App.ThinManager.GetDataAsync("10❖" + id_phuongtien);
 			if (thinitem.Id == null)
 			{
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
 		        {
 			        var networkAccess = Connectivity.NetworkAccess;
 		        }
@@ -195,7 +195,7 @@ namespace myvehicles.CustomViews
                 thinitem = await App.ThinManager.GetDataAsync("13❖" + dt.Rows[0]["bienso"].ToString() + "❖" + dt.Rows[0]["sotemkiemdinh"].ToString());
 		        if(thinitem.Id == null)
 		        {
-                    if(Device.RuntimePlatform == "iOS")
+                    if(Device.RuntimePlatform == Device.iOS)
 		            {
 			            var networkAccess = Connectivity.NetworkAccess;
 		            }
@@ -285,7 +285,7 @@ namespace myvehicles.CustomViews
 			thinitem = await App.ThinManager.GetDataAsync("14❖" + id_baoDuong);
 			if (thinitem.Id == null)
 			{
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
 		        {
 			        var networkAccess = Connectivity.NetworkAccess;
 		        }
@@ -327,7 +327,7 @@ namespace myvehicles.CustomViews
 				thinitem = await App.ThinManager.GetDataAsync("15❖" + dt_baoduong.Rows[0]["id_loaibaoduong"].ToString());
 				if (thinitem.Id == null)
 				{
-                    if(Device.RuntimePlatform == "iOS")
+                    if(Device.RuntimePlatform == Device.iOS)
 		            {
 			            var networkAccess = Connectivity.NetworkAccess;
 		            }
@@ -381,7 +381,7 @@ namespace myvehicles.CustomViews
             ThinItem thinitem = await App.ThinManager.GetDataAsync("26❖" + 1);
             if(thinitem.Id == null)
             {
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
                 {
                     var networkAccess = Connectivity.NetworkAccess;
                 }
