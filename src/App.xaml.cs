@@ -10,7 +10,7 @@ namespace myvehicles
     {
         public static InAppViewModel ViewModel;
         public static Service.ThinItemManager ThinManager { get; private set; }
-        // State of the add-car wizard (ThemOto_ThuCongView.2): its step, the current and default car ids,
+        // State of the add-car wizard (ThemOto_ThuCongView.ObdWizard.cs): its step, the current and default car ids,
         // the car being added and the stored account setting.
         public static int dem_ThemOto;
         public static int iIdOto;
