@@ -104,7 +104,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("11❖" + id_phuongtien);
                 if (item.Id == null)
@@ -128,7 +128,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("10❖" + id_phuongtien);
                 if (item.Id == null)
@@ -338,7 +338,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("19❖" + id_phuongtien);
                 if (item.Id == null)
@@ -355,7 +355,7 @@ namespace myvehicles.CustomViews
                 {
                     if (Device.RuntimePlatform == "iOS")
                     {
-                        NetworkAccess ação = Connectivity.NetworkAccess;
+                        NetworkAccess current = Connectivity.NetworkAccess;
                     }
                     item = await App.ThinManager.GetDataAsync("15❖" + dt.Rows[i]["id_loaibaoduong"].ToString());
                     if (item.Id == null)
@@ -405,7 +405,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("11❖" + id_phuongtien);
                 if (item.Id == null)
@@ -425,7 +425,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("10❖" + id_phuongtien);
                 if (item.Id == null)
