@@ -133,7 +133,7 @@ namespace myvehicles.CustomViews
             }
 
             // Every Load clears all fields and sets every field to the red "not yet valid" state.
-            HuyAsync();
+            Huy();
             // isLoaded is set only after the texts and fields are reset.
             isLoaded = true;
         }
@@ -196,7 +196,7 @@ namespace myvehicles.CustomViews
 
         private void btnHuy_Clicked(object sender, EventArgs e)
         {
-            HuyAsync();
+            Huy();
         }
 
         private void btnTraCuu_Clicked(object sender, EventArgs e)
@@ -206,7 +206,7 @@ namespace myvehicles.CustomViews
 
         private void btnHuy_xemay_Clicked(object sender, EventArgs e)
         {
-            HuyAsync();
+            Huy();
         }
 
         private void btnLuu_xemay_Clicked(object sender, EventArgs e)
@@ -232,7 +232,7 @@ namespace myvehicles.CustomViews
         {
             abs.Children.Remove(lbNen);
             abs.Children.Remove(absMenu);
-            HuyAsync();
+            Huy();
         }
 
         /// <summary>
@@ -398,10 +398,9 @@ namespace myvehicles.CustomViews
         }
 
         /// <summary>
-        /// Despite its name, this runs synchronously. It empties every field and marks all of them
-        /// red.
+        /// Empties every field and marks all of them red.
         /// </summary>
-        private void HuyAsync()
+        private void Huy()
         {
             txtNhieuLieuTieuThu_xemay.Text = "";
             txtSoKmTrungBinhDi1Thang_xemay.Text = "";
