@@ -452,13 +452,13 @@ namespace myvehicles.CustomViews
         {
             if (e.Item != null)
             {
-                BaoDuongModel dm = (BaoDuongModel)e.Item;
+                BaoDuongModel baoduong = (BaoDuongModel)e.Item;
                 // Only positive ids are maintenance items. Anything else is treated as the
                 // inspection row. The payload passed as sender is "id_baoduong;id_phuongtien", for
                 // example "7;42".
-                if (dm.id_baoduong > 0)
+                if (baoduong.id_baoduong > 0)
                 {
-                    id_baoduong = dm.id_baoduong;
+                    id_baoduong = baoduong.id_baoduong;
                     SelectedItem((id_baoduong + ";" + id_phuongtien), null);
                 }
                 else
