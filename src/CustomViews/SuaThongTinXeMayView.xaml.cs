@@ -449,7 +449,7 @@ namespace myvehicles.CustomViews
                 }
                 DataTable dtkh = JsonConvert.DeserializeObject<DataTable>(tt.name);
 
-                var timernc = DateTime.Now;
+                var ngaybaoduong = DateTime.Now;
 
                 int sokm_ky = Convert.ToInt32(dtkh.Rows[0]["sokm_kyhan"].ToString());
                 dtkh.Dispose();
@@ -468,12 +468,12 @@ namespace myvehicles.CustomViews
                 if (sokmtrungbinh == 0) continue;
                 int ngay = ((sokm_ketthuc - soKm_) * 30) / sokmtrungbinh;
 
-                timernc = timernc.AddDays(ngay);
+                ngaybaoduong = ngaybaoduong.AddDays(ngay);
 
 
 
-                await App.ThinManager.GetDataAsync("44❖" + dtbd.Rows[i]["id_baoduong"] + "❖" + timernc.Date.Year + "❖" +
-                    timernc.Date.Month + "❖" + timernc.Date.Date);
+                await App.ThinManager.GetDataAsync("44❖" + dtbd.Rows[i]["id_baoduong"] + "❖" + ngaybaoduong.Date.Year + "❖" +
+                    ngaybaoduong.Date.Month + "❖" + ngaybaoduong.Date.Date);
             }
 
             // The ODO reading is written last, after the maintenance dates have been worked out
