@@ -208,14 +208,14 @@ namespace myvehicles.CustomViews
             // Every field is checked before returning so that all bad fields turn red together,
             // not just the first one.
             int soKm_ = 0, sokmtrungbinh_ = 0, sonhienlieu_ = 0;
-            bool e = true;
+            bool check = true;
             // Semicolons are rejected in the name, plate and serial; a name made only of spaces
             // counts as empty.
             if (txtTen.Text.Replace(" ", "").Length < 1 || txtTen.Text.Contains(";"))
             {
                 btnVienTen_oto.BorderColor = Color.DarkRed;
                 lbTen.TextColor = Color.DarkRed;
-                e = false;
+                check = false;
             }
             else
             {
@@ -228,7 +228,7 @@ namespace myvehicles.CustomViews
             {
                 btnVienBienSo_oto.BorderColor = Color.DarkRed;
                 lbBienSo.TextColor = Color.DarkRed;
-                e = false;
+                check = false;
             }
             else
             {
@@ -239,7 +239,7 @@ namespace myvehicles.CustomViews
             {
                 btnVienSoTem_oto.BorderColor = Color.DarkRed;
                 lbSoTem.TextColor = Color.DarkRed;
-                e = false;
+                check = false;
             }
             else
             {
@@ -260,7 +260,7 @@ namespace myvehicles.CustomViews
             {
                 btnVienSoKm_oto.BorderColor = Color.DarkRed;
                 lbSoKmDaDi.TextColor = Color.DarkRed;
-                e = false;
+                check = false;
             }
             try
             {
@@ -272,7 +272,7 @@ namespace myvehicles.CustomViews
             {
                 btnVienSoKmTrungBinh_oto.BorderColor = Color.DarkRed;
                 lbSoKmTrungBinhDi1Thang_oto.TextColor = Color.DarkRed;
-                e = false;
+                check = false;
             }
             try
             {
@@ -286,11 +286,11 @@ namespace myvehicles.CustomViews
             {
                 btnVienNhienLieu_oto.BorderColor = Color.DarkRed;
                 lbNhieuLieuTieuThu_oto.TextColor = Color.DarkRed;
-                e = false;
+                check = false;
             }
             // When the language is neither TiengViet nor TiengAnh, no message is shown, but the
             // spinner is still hidden.
-            if (e == false)
+            if (check == false)
             {
                 if (StaticClasses.Settings.NgonNgu.Equals("TiengViet", StringComparison.OrdinalIgnoreCase) == true)
                 {
