@@ -117,7 +117,7 @@ namespace myvehicles.CustomViews
             DataTable dt = JsonConvert.DeserializeObject<DataTable>(item.name);
             txtBienSo.Text = dt.Rows[0]["bienso"].ToString();
             // The server keeps fuel use in thousandths per 100 km, so 6500 is shown as 6.5.
-            txtNhieuLieuTieuThu_oto.Text = ((double)(ConvertToDouble(dt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000)).ToString();
+            txtNhieuLieuTieuThu_oto.Text = (ConvertToDouble(dt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
             // Formatted with "N0", so the text may carry the current culture's group separators
             // (e.g. 1,500); DongY_LuuLaiAsync strips them and both ',' and '.' before parsing it back.
             txtSoKmTrungBinhDi1Thang_oto.Text = Convert.ToInt32(dt.Rows[0]["sokmtrungbinh1thang"].ToString()).ToString("N0");
@@ -416,7 +416,7 @@ namespace myvehicles.CustomViews
             }
             DataTable dtpt = JsonConvert.DeserializeObject<DataTable>(item.name);
             txtBienSo.Text = dtpt.Rows[0]["bienso"].ToString();
-            txtNhieuLieuTieuThu_oto.Text = ((double)(ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000)).ToString();
+            txtNhieuLieuTieuThu_oto.Text = (ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
             txtSoKmTrungBinhDi1Thang_oto.Text = Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"].ToString()).ToString("N0");
             txtSoTem.Text = dtpt.Rows[0]["sotemkiemdinh"].ToString();
 

@@ -509,7 +509,7 @@ namespace myvehicles.CustomViews
                 }
             }
             DataTable dtpt = JsonConvert.DeserializeObject<DataTable>(tti.name);
-            txtNhieuLieuTieuThu_xemay.Text = ((double)ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
+            txtNhieuLieuTieuThu_xemay.Text = (ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
             txtSoKmTrungBinhDi1Thang_xemay.Text = Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"].ToString()).ToString("N0");
             txtBienSo_xemay.Text = dtpt.Rows[0]["bienso"].ToString();
             txtTen_xemay.Text = dtpt.Rows[0]["ten"].ToString();
