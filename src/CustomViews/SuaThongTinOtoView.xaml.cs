@@ -304,14 +304,12 @@ namespace myvehicles.CustomViews
                 return;
             }
             ThinItem item;
-            double a;
             try
             {
-                a = ConvertToDouble(txtNhieuLieuTieuThu_oto.Text);
                 // Fuel use is sent as thousandths of a unit per 100 km, e.g. 6.5 becomes 6500; the
                 // cast truncates, so 6.5555 becomes 6555. LoadAsync and HuyAsync divide by 1000 to
                 // show it again.
-                sonhienlieu = (int)(a * 1000);
+                sonhienlieu = (int)(ConvertToDouble(txtNhieuLieuTieuThu_oto.Text) * 1000);
             }
             catch
             {

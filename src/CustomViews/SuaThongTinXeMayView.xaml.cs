@@ -378,11 +378,10 @@ namespace myvehicles.CustomViews
             #region số lít nhiên liệu tiêu thụ một trăm kilômét
             try
             {
-                double d = ConvertToDouble(txtNhieuLieuTieuThu_xemay.Text);
                 // Fuel use is kept as an integer in thousandths, so 6.5 is stored as 6500. The
                 // cast drops anything past three decimals. LoadAsync and HuyAsync divide by 1000
                 // to show it again.
-                sonhienlieu = (int)(d * 1000);
+                sonhienlieu = (int)(ConvertToDouble(txtNhieuLieuTieuThu_xemay.Text) * 1000);
 
 
             }
