@@ -104,7 +104,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("11❖" + id_phuongtien);
                 if (item.Id == null)
@@ -117,7 +117,7 @@ namespace myvehicles.CustomViews
             DataTable dt = JsonConvert.DeserializeObject<DataTable>(item.name);
             txtBienSo.Text = dt.Rows[0]["bienso"].ToString();
             // The server keeps fuel use in thousandths per 100 km, so 6500 is shown as 6.5.
-            txtNhieuLieuTieuThu_oto.Text = ((double)(ConvertToDouble(dt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000)).ToString();
+            txtNhieuLieuTieuThu_oto.Text = (ConvertToDouble(dt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
             // Formatted with "N0", so the text may carry the current culture's group separators
             // (e.g. 1,500); DongY_LuuLaiAsync strips them and both ',' and '.' before parsing it back.
             txtSoKmTrungBinhDi1Thang_oto.Text = Convert.ToInt32(dt.Rows[0]["sokmtrungbinh1thang"].ToString()).ToString("N0");
@@ -128,7 +128,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("10❖" + id_phuongtien);
                 if (item.Id == null)
@@ -304,14 +304,12 @@ namespace myvehicles.CustomViews
                 return;
             }
             ThinItem item;
-            double a;
             try
             {
-                a = ConvertToDouble(txtNhieuLieuTieuThu_oto.Text);
                 // Fuel use is sent as thousandths of a unit per 100 km, e.g. 6.5 becomes 6500; the
                 // cast truncates, so 6.5555 becomes 6555. LoadAsync and HuyAsync divide by 1000 to
                 // show it again.
-                sonhienlieu = (int)(a * 1000);
+                sonhienlieu = (int)(ConvertToDouble(txtNhieuLieuTieuThu_oto.Text) * 1000);
             }
             catch
             {
@@ -338,7 +336,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("19❖" + id_phuongtien);
                 if (item.Id == null)
@@ -355,7 +353,7 @@ namespace myvehicles.CustomViews
                 {
                     if (Device.RuntimePlatform == "iOS")
                     {
-                        NetworkAccess ação = Connectivity.NetworkAccess;
+                        NetworkAccess current = Connectivity.NetworkAccess;
                     }
                     item = await App.ThinManager.GetDataAsync("15❖" + dt.Rows[i]["id_loaibaoduong"].ToString());
                     if (item.Id == null)
@@ -405,7 +403,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("11❖" + id_phuongtien);
                 if (item.Id == null)
@@ -416,7 +414,7 @@ namespace myvehicles.CustomViews
             }
             DataTable dtpt = JsonConvert.DeserializeObject<DataTable>(item.name);
             txtBienSo.Text = dtpt.Rows[0]["bienso"].ToString();
-            txtNhieuLieuTieuThu_oto.Text = ((double)(ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000)).ToString();
+            txtNhieuLieuTieuThu_oto.Text = (ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
             txtSoKmTrungBinhDi1Thang_oto.Text = Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"].ToString()).ToString("N0");
             txtSoTem.Text = dtpt.Rows[0]["sotemkiemdinh"].ToString();
 
@@ -425,7 +423,7 @@ namespace myvehicles.CustomViews
             {
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    NetworkAccess ação = Connectivity.NetworkAccess;
+                    NetworkAccess current = Connectivity.NetworkAccess;
                 }
                 item = await App.ThinManager.GetDataAsync("10❖" + id_phuongtien);
                 if (item.Id == null)

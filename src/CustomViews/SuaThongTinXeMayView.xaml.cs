@@ -378,11 +378,10 @@ namespace myvehicles.CustomViews
             #region số lít nhiên liệu tiêu thụ một trăm kilômét
             try
             {
-                double d = ConvertToDouble(txtNhieuLieuTieuThu_xemay.Text);
                 // Fuel use is kept as an integer in thousandths, so 6.5 is stored as 6500. The
                 // cast drops anything past three decimals. LoadAsync and HuyAsync divide by 1000
                 // to show it again.
-                sonhienlieu = (int)(d * 1000);
+                sonhienlieu = (int)(ConvertToDouble(txtNhieuLieuTieuThu_xemay.Text) * 1000);
 
 
             }
@@ -449,7 +448,7 @@ namespace myvehicles.CustomViews
                 }
                 DataTable dtkh = JsonConvert.DeserializeObject<DataTable>(tt.name);
 
-                var timernc = DateTime.Now;
+                var ngaybaoduong = DateTime.Now;
 
                 int sokm_ky = Convert.ToInt32(dtkh.Rows[0]["sokm_kyhan"].ToString());
                 dtkh.Dispose();
@@ -468,12 +467,12 @@ namespace myvehicles.CustomViews
                 if (sokmtrungbinh == 0) continue;
                 int ngay = ((sokm_ketthuc - soKm_) * 30) / sokmtrungbinh;
 
-                timernc = timernc.AddDays(ngay);
+                ngaybaoduong = ngaybaoduong.AddDays(ngay);
 
 
 
-                await App.ThinManager.GetDataAsync("44❖" + dtbd.Rows[i]["id_baoduong"] + "❖" + timernc.Date.Year + "❖" +
-                    timernc.Date.Month + "❖" + timernc.Date.Date);
+                await App.ThinManager.GetDataAsync("44❖" + dtbd.Rows[i]["id_baoduong"] + "❖" + ngaybaoduong.Date.Year + "❖" +
+                    ngaybaoduong.Date.Month + "❖" + ngaybaoduong.Date.Date);
             }
 
             // The ODO reading is written last, after the maintenance dates have been worked out
@@ -509,7 +508,7 @@ namespace myvehicles.CustomViews
                 }
             }
             DataTable dtpt = JsonConvert.DeserializeObject<DataTable>(tti.name);
-            txtNhieuLieuTieuThu_xemay.Text = ((double)ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
+            txtNhieuLieuTieuThu_xemay.Text = (ConvertToDouble(dtpt.Rows[0]["sonhienlieutieuhao100km"].ToString()) / 1000).ToString();
             txtSoKmTrungBinhDi1Thang_xemay.Text = Convert.ToInt32(dtpt.Rows[0]["sokmtrungbinh1thang"].ToString()).ToString("N0");
             txtBienSo_xemay.Text = dtpt.Rows[0]["bienso"].ToString();
             txtTen_xemay.Text = dtpt.Rows[0]["ten"].ToString();
