@@ -6,12 +6,12 @@ namespace myvehicles.CustomViews
 {
     public partial class ChiTieuView : ContentView
     {
-        // Mẫu dòng của danh sách chọn xe (lst_combobox): chính là bz.
+        // Mẫu dòng của danh sách chọn xe (lst_combobox): chính là XeTemplate.
         private sealed class ComboboxTemplateLoader
         {
             internal ChiTieuView root;
             internal object[] parentValues;
-            internal object LoadDataTemplate() => new bz().LoadDataTemplate();
+            internal object LoadDataTemplate() => new XeTemplate().LoadDataTemplate();
         }
 
         // Mẫu dòng của danh sách chi tiêu (lst): loại chi tiêu, thời gian, số tiền.
@@ -44,7 +44,7 @@ namespace myvehicles.CustomViews
             }
         }
 
-        private sealed partial class bz
+        private sealed partial class XeTemplate
         {
             internal object LoadDataTemplate()
             {
