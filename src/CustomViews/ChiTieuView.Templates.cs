@@ -48,18 +48,18 @@ namespace myvehicles.CustomViews
         {
             internal object LoadDataTemplate()
             {
-                RowDefinition rowDefinition = new RowDefinition();
-                RowDefinition rowDefinition2 = new RowDefinition();
-                Span span = new Span();
-                Span span2 = new Span();
-                Span span3 = new Span();
-                Span span4 = new Span();
-                Span span5 = new Span();
-                Span span6 = new Span();
-                Span span7 = new Span();
-                FormattedString formattedString2 = new FormattedString();
+                RowDefinition contentRow = new RowDefinition();
+                RowDefinition dividerRow = new RowDefinition();
+                Span spanLoaiXe = new Span();
+                Span spanGach1 = new Span();
+                Span spanTenXe = new Span();
+                Span spanGach2 = new Span();
+                Span spanBienSo = new Span();
+                Span spanGach3 = new Span();
+                Span spanSokm = new Span();
+                FormattedString formattedString = new FormattedString();
                 Label label = new Label();
-                Label label2 = new Label();
+                Label dividerLabel = new Label();
                 Grid grid = new Grid();
                 ViewCell viewCell = new ViewCell();
                 // Each cell gets its own name scope, so names inside the template resolve per row
@@ -70,69 +70,64 @@ namespace myvehicles.CustomViews
                 // gap between rows.
                 grid.RowSpacing = 0.0;
                 // The "*" row takes all height left after the fixed one-unit divider row.
-                rowDefinition.Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*");
-                grid.RowDefinitions.Add(rowDefinition);
-                rowDefinition2.Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1");
-                grid.RowDefinitions.Add(rowDefinition2);
+                contentRow.Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*");
+                grid.RowDefinitions.Add(contentRow);
+                dividerRow.Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1");
+                grid.RowDefinitions.Add(dividerRow);
                 label.VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center");
                 label.Margin = new Thickness(10.0, 0.0, 10.0, 0.0);
                 // These bindings have no source, so they resolve against the cell's
                 // BindingContext, the list item. A path that doesn't match a property leaves the
                 // value empty without an error.
-                BindingBase binding = ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
+                label.SetBinding(Label.FontSizeProperty, ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
                 {
                     Path = "fonsize"
-                }).ProvideValue(null);
-                label.SetBinding(Label.FontSizeProperty, binding);
+                }).ProvideValue(null));
                 Grid.SetRow(label, 0);
-                BindingBase binding2 = ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
+                spanLoaiXe.SetBinding(Span.TextProperty, ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
                 {
                     Path = "LoaiXe"
-                }).ProvideValue(null);
-                span.SetBinding(Span.TextProperty, binding2);
+                }).ProvideValue(null));
                 // Colour components run from 0 to 1, e.g. 0.37254902 × 255 = 95, and alpha 1.0 is
                 // opaque.
-                span.TextColor = new Color(0.0, 0.37254902720451355, 0.3490196168422699, 1.0);
-                formattedString2.Spans.Add(span);
-                span2.TextColor = Color.Black;
-                span2.Text = " - ";
-                formattedString2.Spans.Add(span2);
-                BindingBase binding3 = ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
+                spanLoaiXe.TextColor = new Color(0.0, 0.37254902720451355, 0.3490196168422699, 1.0);
+                formattedString.Spans.Add(spanLoaiXe);
+                spanGach1.TextColor = Color.Black;
+                spanGach1.Text = " - ";
+                formattedString.Spans.Add(spanGach1);
+                spanTenXe.SetBinding(Span.TextProperty, ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
                 {
                     Path = "TenXe"
-                }).ProvideValue(null);
-                span3.SetBinding(Span.TextProperty, binding3);
-                span3.TextColor = new Color(0.0, 0.6431372761726379, 0.6235294342041016, 1.0);
-                formattedString2.Spans.Add(span3);
-                span4.TextColor = Color.Black;
-                span4.Text = " - ";
-                formattedString2.Spans.Add(span4);
-                BindingBase binding4 = ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
+                }).ProvideValue(null));
+                spanTenXe.TextColor = new Color(0.0, 0.6431372761726379, 0.6235294342041016, 1.0);
+                formattedString.Spans.Add(spanTenXe);
+                spanGach2.TextColor = Color.Black;
+                spanGach2.Text = " - ";
+                formattedString.Spans.Add(spanGach2);
+                spanBienSo.SetBinding(Span.TextProperty, ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
                 {
                     Path = "BienSo"
-                }).ProvideValue(null);
-                span5.SetBinding(Span.TextProperty, binding4);
-                span5.TextColor = new Color(0.9137254953384399, 0.2862745225429535, 0.13333334028720856, 1.0);
-                formattedString2.Spans.Add(span5);
-                span6.TextColor = Color.Black;
-                span6.Text = " - ";
-                formattedString2.Spans.Add(span6);
-                BindingBase binding5 = ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
+                }).ProvideValue(null));
+                spanBienSo.TextColor = new Color(0.9137254953384399, 0.2862745225429535, 0.13333334028720856, 1.0);
+                formattedString.Spans.Add(spanBienSo);
+                spanGach3.TextColor = Color.Black;
+                spanGach3.Text = " - ";
+                formattedString.Spans.Add(spanGach3);
+                spanSokm.SetBinding(Span.TextProperty, ((Xamarin.Forms.Xaml.IMarkupExtension<BindingBase>)new Xamarin.Forms.Xaml.BindingExtension
                 {
                     Path = "Sokm"
-                }).ProvideValue(null);
-                span7.SetBinding(Span.TextProperty, binding5);
-                span7.TextColor = new Color(0.35686275362968445, 0.0470588244497776, 0.0470588244497776, 1.0);
-                formattedString2.Spans.Add(span7);
+                }).ProvideValue(null));
+                spanSokm.TextColor = new Color(0.35686275362968445, 0.0470588244497776, 0.0470588244497776, 1.0);
+                formattedString.Spans.Add(spanSokm);
                 // Spans show in the order they were added: type, name, plate, odometer, with black
                 // dashes between.
-                label.SetValue(Label.FormattedTextProperty, formattedString2);
+                label.SetValue(Label.FormattedTextProperty, formattedString);
                 grid.Children.Add(label);
                 // This label has no text and only fills the one-unit second row with light grey
                 // (0.9294 × 255 = 237) to draw the divider.
-                label2.BackgroundColor = new Color(0.929411768913269, 0.929411768913269, 0.929411768913269, 1.0);
-                Grid.SetRow(label2, 1);
-                grid.Children.Add(label2);
+                dividerLabel.BackgroundColor = new Color(0.929411768913269, 0.929411768913269, 0.929411768913269, 1.0);
+                Grid.SetRow(dividerLabel, 1);
+                grid.Children.Add(dividerLabel);
                 viewCell.View = grid;
                 return viewCell;
             }
