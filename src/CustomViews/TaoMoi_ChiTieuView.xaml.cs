@@ -314,10 +314,10 @@ namespace myvehicles.CustomViews
                     }
                 }
 
-                DataTable robot_pt = JsonConvert.DeserializeObject<DataTable>(databasedulieu.name);
+                DataTable tb_ptdb = JsonConvert.DeserializeObject<DataTable>(databasedulieu.name);
                 // Assumes at least one row and an integer sokm; e.g. 12500 shows as "12,500(km)".
-                sokm = Convert.ToInt32(robot_pt.Rows[0]["sokm"].ToString()).ToString("N0") + "(km)";
-                robot_pt.Dispose();
+                sokm = Convert.ToInt32(tb_ptdb.Rows[0]["sokm"].ToString()).ToString("N0") + "(km)";
+                tb_ptdb.Dispose();
                 // Type 1 rows use the localized type name and the plain name; all others prefer
                 // the brand, then the name, then a localized "car" fallback.
                 if (row["id_loaiphuongtien"].ToString() == "1")
