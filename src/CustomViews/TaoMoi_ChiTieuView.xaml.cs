@@ -164,7 +164,7 @@ namespace myvehicles.CustomViews
         private async void BtnThuLaiKetNoi_Clicked(object sender, EventArgs e)
         {
             // Retry reloads the whole view for the current vehicle and the stored user id.
-            await LoadAsync(id_phuongtien, (SqlInt32)Settings.id_user_myvehicles);
+            await LoadAsync(id_phuongtien, Settings.id_user_myvehicles);
         }
         private bool KiemTraXemNhapDuDuLieuChua()
         {
